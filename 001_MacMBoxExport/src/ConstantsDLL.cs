@@ -338,5 +338,118 @@ namespace MacMBoxExport
 		public static bool bSelectedChcekBox2Val = default(bool);
 		public static bool bSelectedChcekBox1Val = default(bool);
 		public static string fileNameCon;
+		/// <summary>
+		/// Licence codes and the type lines written for them. ActivateLic(1) writes the trial
+		/// line, (2) the Standard line and (3) the Pro line; each reads back as the edition value
+		/// (Three, Four, Five) that the window tests.
+		/// </summary>
+		public static int INVALID_LIC = 0;
+		public static int TRIAL_LIC = 1;
+		public static int NORMAL_LIC = 2;
+		public static int MYLICENCELICWITHMAC = 3;
+		public static string INVALIDLICDESC = "|**|";
+		public static string TRIALLICDESC = "|**|" + Three;
+		public static string NORMALLICDESC = "|**|" + Four;
+		public static string MYLICENCEWITHMAC = "|**|" + Five;
+		public static string TRIAL = Three;
+		public static string NORMAL = Four;
+		public static string DCONFIGLINE = "CONFIG";
+		public static string efl = System.IO.Path.Combine(AppContext.BaseDirectory, "msapp");
+		/// <summary>
+		/// The trial edition's PDFs carry the protection watermark.
+		/// </summary>
+		public static string myFileProtect = Three;
+		public static string DOCUMENTPROTECTED = "Document protected - ";
+		public static string Hypen = "-";
+		public static string underscore = "_";
+		public static string Zero = "0";
+		public static string Space = " ";
+		public static string DblSpace = "  ";
+		public static bool boolTrue = true;
+		public static bool boolFalse = false;
+		public static string message_rfc_822 = "message/rfc822";
+		public static string word_ext = ".doc";
+		public static string word_ext2 = ".docx";
+		public static string word_ext3 = ".rtf";
+		public static string excel_ext = ".xls";
+		public static string excel_ext2 = ".xlsx";
+		public static string ppt_ext = ".pptx";
+		public static string txt_ext = ".txt";
+		public static string html_ext = ".html";
+		public static string html_ext2 = ".htm";
+		public static string image_ext = ".jpg";
+		public static string image_ext2 = ".jpeg";
+		public static string image_ext3 = ".gif";
+		public static string image_ext4 = ".png";
+		public static string image_ext5 = ".bmp";
+		public static string image_ext6 = ".tif";
+		/// <summary>
+		/// The page-image tool (Debian's pdftoppm): "pdftoppm -png "file.pdf" "prefix"" writes
+		/// prefix-1.png, or prefix-01.png when the page numbers need more digits.
+		/// </summary>
+		public static string pdfToImageTool = "pdftoppm";
+		public static string pdfToImageArgs = "-png \"";
+		public static string pdfToImageArgsSeparator = "\" \"";
+		public static string pdfToImageArgsEnd = "\"";
+		public static string pageImagePattern = "*-*.png";
+		public static string pageNumberSeparator = "-";
+		public static string pageNumberPaddedSeparator = "-0";
+		public static string imagePdfSuffix = "_images.pdf";
+		public static string addlog = "GetSavingName: ";
+		public static string Err_09 = " (subject)";
+		public static string Err_10 = " (from)";
+		public static string Err_11 = " (date)";
+		public static string strError = "Error: ";
+		public static string catch1 = " in catch1";
+		public static string catch2 = " in catch2";
+		public static string catch3 = " in catch3";
+		public static string catch4 = " in catch4";
+		public static string catch5 = " in catch5";
+		public static string catch6 = " in catch6";
+		public static string catch7 = " in catch7";
+		public static string catch8 = " in catch8";
+		public static string catch9 = " in catch9";
+		public static string catch10 = " in catch10";
+		public static string catch11 = " in catch11";
+		public static string catch14 = " in catch14";
+		public static string catch15 = " in catch15";
+		public static string catch20 = " in catch20";
+		public static string catch21 = " in catch21";
+		public static string catch22 = " in catch22";
+		public static string catch23 = " in catch23";
+		public static string strLoginFail = "IMAP login failed";
+		/// <summary>
+		/// The parts of the HTML page that onesix puts around a message's text.
+		/// </summary>
+		public static string strbr = "<br>";
+		public static string strBdy = "<html><head><meta charset=\"utf-8\"></head><body>";
+		public static string strTABLE = "<table>";
+		public static string strMsgDate = "<tr><td><b>Sent:</b></td><td>";
+		public static string strFrom = "<tr><td><b>From:</b></td><td>";
+		public static string strTo = "<tr><td><b>To:</b></td><td>";
+		public static string strCC = "<tr><td><b>Cc:</b></td><td>";
+		public static string strBCC = "<tr><td><b>Bcc:</b></td><td>";
+		public static string strSubject = "<tr><td><b>Subject:</b></td><td>";
+		public static string strAttachements = "<tr><td><b>Attachments:</b></td><td>";
+		public static string strMsgPrint = "</td></tr>";
+		public static string strEndPRE = "</table><hr><pre>";
+		public static string strENDHTML = "</pre></body></html>";
+		/// <summary>
+		/// IMAP walk and login return codes.
+		/// </summary>
+		public static int onezero = 0;
+		public static int one = 1;
+		public static int iminusone = -1;
+		public static int iminustwo = -2;
+		public static int iminusthree = -3;
+		public static int iminusfour = -4;
+		public static int iminusfive = -5;
+		public static int iminussix = -6;
+		public static int iminusseven = -7;
+		public static int sixsixnineone = 6691;
+		public static int oneonethreezerozero = 11300;
+		public static int sixfiveninefour = 6594;
+		public static int sixfivethreetwo = 6532;
+		public static int sixfivethreesix = 6536;
 	}
 }

@@ -1037,5 +1037,53 @@ namespace MacMBoxExport
             // only logged.
             return 200;
         }
-    }
+    
+        /// <summary>
+        /// Adds an attached message to the merged document: its page, made from BuildEmlHtml,
+        /// is merged after what came before, and its own attachments are saved into newFilePath
+        /// (the _empty folder), where FourEight's attachment loop then finds them.
+        /// </summary>
+        public void FourEightByMsg(string strEmlFile, MailMessage msg, string strAttPathCreate, string newFilePath)
+        {
+            string strHtmlFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ".html");
+            string strPdfFile = strHtmlFile + ".pdf";
+            try
+            {
+                File.WriteAllText(strHtmlFile, BuildEmlHtml(msg, File.ReadAllBytes(strEmlFile), false), Encoding.UTF8);
+                using (var file = new FileStream(strPdfFile, FileMode.Create, FileAccess.Write))
+                {
+                    using (var stream = File.OpenRead(strHtmlFile))
+                    {
+                        HtmlConverter.ConvertToPdf(stream, file, new ConverterProperties());
+                    }
+                }
+                MergePdf(strPdfFile);
+
+                foreach (var att in CollectEmlAttachments(msg))
+                {
+                    string strName = Path.GetFileName(att.Item1.Replace(@"\", "_"));
+                    if (string.IsNullOrEmpty(strName))
+                        strName = Guid.NewGuid().ToString();
+                    string strFile = Path.Combine(newFilePath, strName);
+                    for (int i = 1; File.Exists(strFile); i++)
+                        strFile = Path.Combine(newFilePath, Path.GetFileNameWithoutExtension(strName) + "_" + i.ToString() + Path.GetExtension(strName));
+                    File.WriteAllBytes(strFile, att.Item3);
+                }
+            }
+            catch (Exception ex)
+            {
+                string err = string.Format("{0}", ex);
+                LogDll.WriteErrorLog("FourEightByMsg() - Exception: " + err + " - Attached message " + strEmlFile + Environment.NewLine);
+            }
+            finally
+            {
+                // The merged document keeps its own open stream of the page's PDF.
+                foreach (string strTemp in new[] { strHtmlFile, strPdfFile })
+                {
+                    if (File.Exists(strTemp))
+                        File.Delete(strTemp);
+                }
+            }
+        }
+}
 }

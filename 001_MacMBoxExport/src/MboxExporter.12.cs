@@ -216,6 +216,65 @@ namespace MacMBoxExport
         }
 
 
-    }
+    
+        /// <summary>
+        /// The message's attachments with their names, media types and bytes.
+        /// </summary>
+        public List<(string fileName, string contentType, byte[] bytes)> CollectEmlAttachments(Aspose.Email.MailMessage mail)
+        {
+            var list = new List<(string fileName, string contentType, byte[] bytes)>();
+            foreach (Attachment att in mail.Attachments)
+            {
+                using (var ms = new System.IO.MemoryStream())
+                {
+                    att.Save(ms);
+                    list.Add((att.Name ?? "", att.ContentType?.MediaType ?? "application/octet-stream", ms.ToArray()));
+                }
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// Keys one inline resource under its content id, as given and URL-unescaped; the first
+        /// entry for a key wins.
+        /// </summary>
+        private void AddAliases(Dictionary<string, (string ct, byte[] bytes)> map, string key, string ct, byte[] bytes)
+        {
+            if (string.IsNullOrWhiteSpace(key) || bytes == null || bytes.Length == 0) return;
+            key = key.Trim().Trim('<', '>');
+            foreach (var alias in new[] { key, Unescape(key) })
+            {
+                if (alias.Length > 0 && !map.ContainsKey(alias)) map[alias] = (ct, bytes);
+            }
+        }
+
+        /// <summary>
+        /// Adds a linked resource or attachment under its content id, the id's part before '@',
+        /// and its content-type name.
+        /// </summary>
+        private void AddResourceToMap(Dictionary<string, (string ct, byte[] bytes)> map, AttachmentBase resource)
+        {
+            byte[] bytes;
+            using (var ms = new System.IO.MemoryStream())
+            {
+                resource.Save(ms);
+                bytes = ms.ToArray();
+            }
+            string ct = resource.ContentType?.MediaType ?? MimeSniffImageContentType(bytes);
+            string cid = resource.ContentId;
+            AddAliases(map, cid, ct, bytes);
+            var at = cid == null ? -1 : cid.Trim().Trim('<', '>').IndexOf('@');
+            if (at > 0) AddAliases(map, cid.Trim().Trim('<', '>').Substring(0, at), ct, bytes);
+            AddAliases(map, resource.ContentType?.Name, ct, bytes);
+        }
+
+        /// <summary>
+        /// cid: URLs are URL-encoded (RFC 2392); this gives the content id back.
+        /// </summary>
+        private static string Unescape(string value)
+        {
+            return Uri.UnescapeDataString(value ?? "");
+        }
+}
 
 }

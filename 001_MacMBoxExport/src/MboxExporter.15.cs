@@ -12,6 +12,32 @@ namespace MacMBoxExport
     public partial class MboxExporter 
     {
         /// <summary>
+        /// Pads the name to 20 characters, left-aligned, so the values of successive items line up
+        /// in one column of the text report.
+        /// </summary>
+        static void WriteItem(StreamWriter sw, string name, object value)
+        {
+            sw.WriteLine(string.Format("{0,-20}: {1}", name, value));
+        }
+
+        static void WriteLine(StreamWriter sw, char ch)
+        {
+            // Writes a 70-character rule made of the given character, as a separator line in the
+            // same report.
+            sw.WriteLine(new string(ch, 70));
+        }
+
+        /// <summary>
+        /// Writes a heading followed by a dash underline of the same length, so "Summary" is
+        /// underlined with 7 dashes.
+        /// </summary>
+        private static void WriteSection(StreamWriter sw, string title)
+        {
+            sw.WriteLine(title);
+            sw.WriteLine(new string('-', title.Length));
+        }
+
+        /// <summary>
         /// Writes the run report to reportFile; the append flag is read from the lookup table, so
         /// the file is either extended or replaced depending on that value.
         /// </summary>
@@ -320,5 +346,71 @@ namespace MacMBoxExport
             // Falls back to the matched text unchanged when conversion returns null.
             return TryConvertToLocal(match.Value) ?? match.Value;
         }
-    }
+    
+        /// <summary>
+        /// Rewrites the dates in a saved page that carry a zone offset (the RFC 822 form of the
+        /// header block, such as "Mon, 01 Jan 2024 10:00:00 +0000") in the local time zone.
+        /// </summary>
+        private void LocalizeDatesInHtml(string strHtmlFile, DateTime date)
+        {
+            string html = File.ReadAllText(strHtmlFile);
+            string localized = Regex.Replace(html, @"(?:(?:Mon|Tue|Wed|Thu|Fri|Sat|Sun),\s+)?\d{1,2}\s+(?:Jan|Feb|Mar|Apr|May|Jun|Jul|Aug|Sep|Oct|Nov|Dec)\s+\d{4}\s+\d{1,2}:\d{2}(?::\d{2})?\s+[+-]\d{4}", ConvertMatchToLocal);
+            if (localized != html)
+                File.WriteAllText(strHtmlFile, localized, System.Text.Encoding.UTF8);
+        }
+
+        private string TryConvertToLocal(string text)
+        {
+            DateTimeOffset value;
+            string[] formats = { "ddd, d MMM yyyy H:mm:ss zzz", "ddd, d MMM yyyy H:mm zzz", "d MMM yyyy H:mm:ss zzz", "d MMM yyyy H:mm zzz" };
+            string normalized = Regex.Replace(text.Trim(), @"\s+", " ");
+            normalized = Regex.Replace(normalized, @"([+-]\d{2})(\d{2})$", "$1:$2");
+            if (!DateTimeOffset.TryParseExact(normalized, formats, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out value))
+                return null;
+            return value.ToLocalTime().ToString("ddd, dd MMM yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// True on a Mac with an Apple (arm64) processor.
+        /// </summary>
+        public bool IsAppleSiliconHardware()
+        {
+            return System.Runtime.InteropServices.RuntimeInformation.IsOSPlatform(System.Runtime.InteropServices.OSPlatform.OSX)
+                && System.Runtime.InteropServices.RuntimeInformation.OSArchitecture == System.Runtime.InteropServices.Architecture.Arm64;
+        }
+
+        /// <summary>
+        /// Reads the machine's maker, model, serial number and hardware id from macOS's
+        /// system_profiler. Returns 0 when it ran, -1 when it could not (the values stay as they
+        /// were).
+        /// </summary>
+        public int GetMcInfoSw(ref string Mfg, ref string Model, ref string Serial, ref string AssetTag)
+        {
+            string output;
+            try
+            {
+                var info = new System.Diagnostics.ProcessStartInfo("system_profiler", "SPHardwareDataType") { UseShellExecute = false, RedirectStandardOutput = true };
+                using (var process = System.Diagnostics.Process.Start(info))
+                {
+                    output = process.StandardOutput.ReadToEnd();
+                    process.WaitForExit();
+                }
+            }
+            catch
+            {
+                return -1;
+            }
+            Mfg = "Apple";
+            foreach (string line in output.Split('\n'))
+            {
+                int colon = line.IndexOf(':');
+                if (colon < 0) continue;
+                string name = line.Substring(0, colon).Trim(), value = line.Substring(colon + 1).Trim();
+                if (name == "Model Name") Model = value;
+                else if (name.StartsWith("Serial Number")) Serial = value;
+                else if (name == "Hardware UUID") AssetTag = value;
+            }
+            return 0;
+        }
+}
 }

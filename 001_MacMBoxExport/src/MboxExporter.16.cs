@@ -125,5 +125,22 @@ namespace MacMBoxExport
                 return match.Groups[1].Value + resolved + match.Groups[3].Value;
             }
         }
-    }
+    
+        private sealed partial class CidContext
+        {
+            internal readonly System.Collections.Generic.Dictionary<string, (string contentType, byte[] data)> AttachmentCache =
+                new System.Collections.Generic.Dictionary<string, (string contentType, byte[] data)>(StringComparer.OrdinalIgnoreCase);
+
+            /// <summary>
+            /// Adds the bytes under a non-empty key; the first entry for a key wins.
+            /// </summary>
+            internal void AddEntry(string key, string contentType, byte[] data)
+            {
+                if (!string.IsNullOrWhiteSpace(key) && !AttachmentCache.ContainsKey(key.Trim()))
+                {
+                    AttachmentCache[key.Trim()] = (contentType, data);
+                }
+            }
+        }
+}
 }

@@ -18,6 +18,23 @@ namespace MacMBoxExport
         }
         public static string MSAPP_MISSING_TITLE = "Activation failed";
         public static string MSAPP_MISSING_MSG = "A required component of the product is missing, so the product cannot be activated. Please uninstall and reinstall the product, then try again.";
+        // The folder header of a mailbox and the markers stripped from its value: the same things
+        // the window's own scan reads.
+        public static string Seven = ConstantsDll.EightSix;
+        public static string Road = ConstantsDll.EightSeven;
+        public static string Car = ConstantsDll.EightEight;
+        public static string ColonTag = ConstantsDll.EightNine;
+        public static string ColonPathTag = ConstantsDll.NineZero;
+        public static string Deblantemosee = ",";
+        public static string Animals = "\t";
+        // Folder name for a message that has no folder header.
+        public static string Four = "Inbox";
+        public static string Truncated = "PST: ";
+        public static string M00064 = " while naming the PST file.";
+        public static string M00065 = " while creating the PST file.";
+        public static string M00068 = " while creating the PST folders.";
+        public static string M00069 = " while creating the split PST file.";
+        public static string M00070 = " while creating the split PST folders.";
     }
     public class ContactsClass
     {
@@ -98,6 +115,11 @@ namespace MacMBoxExport
     }
     public class Node : Foundation.NSObject
     {
+        // Kinds of node, stored in itemFlag: a folder on disk, a mailbox file, a folder inside
+        // one, and a mailbox's own folder path.
+        public enum NodeType { rootNode = 1, ChildNode = 2, P_Node = 3, dirNode = 4 }
+        // The state a new node starts in: ticked (1 is unticked, 2 ticked, 3 mixed).
+        public enum MyImages { P_CHECK_DISABLED = 2 }
         public string Name { get; set; }
         public string FullName { get; set; }
         public int itemFlag { get; set; }

@@ -939,11 +939,11 @@ namespace MacMBoxExport
         {
             if (Tab31MainSettingS.State == NSCellStateValue.On)
             {
-                ConstantsDll.T3C1 = true;
+                ConstantsDll.Tab3Column1 = true;
 
                 if (Tab31Date.State == NSCellStateValue.On)
                 {
-                    ConstantsDll.T3C11 = true;
+                    ConstantsDll.Tab3Column11 = true;
 
                     // The date range is written straight into the shared fields. If the dates
                     // cannot be parsed, the previous values remain.
@@ -951,45 +951,45 @@ namespace MacMBoxExport
                 }
                 else
                 {
-                    ConstantsDll.T3C11 = false;
+                    ConstantsDll.Tab3Column11 = false;
                 }
 
                 if (Tab31FromS.State == NSCellStateValue.On)
                 {
-                    ConstantsDll.T3C12 = true;
+                    ConstantsDll.Tab3Column12 = true;
 
                     ConstantsDll.strFromCtrl = Tab31FromSText.StringValue;
                 }
                 else
                 {
-                    ConstantsDll.T3C12 = false;
+                    ConstantsDll.Tab3Column12 = false;
                 }
 
                 if (Tab31ToS.State == NSCellStateValue.On)
                 {
-                    ConstantsDll.T3C13 = true;
+                    ConstantsDll.Tab3Column13 = true;
 
                     ConstantsDll.strToCtrl = Tab31ToSText.StringValue;
                 }
                 else
                 {
-                    ConstantsDll.T3C13 = false;
+                    ConstantsDll.Tab3Column13 = false;
                 }
 
                 if (Tab31SubS.State == NSCellStateValue.On)
                 {
-                    ConstantsDll.T3C14 = true;
+                    ConstantsDll.Tab3Column14 = true;
 
                     ConstantsDll.strSubCtrl = Tab31SubSText.StringValue;
                 }
                 else
                 {
-                    ConstantsDll.T3C14 = false;
+                    ConstantsDll.Tab3Column14 = false;
                 }
             }
             else
             {
-                ConstantsDll.T3C1 = false;
+                ConstantsDll.Tab3Column1 = false;
             }
         }
 

@@ -223,7 +223,7 @@ namespace MacMBoxExport
 						{
 							StopButton.Cell.BackgroundColor = NSColor.FromRgb(55, 79, 117);
 						}
-						if (ConstantsDll.PRODUCTROOTDIR == ConstantsDll.Ten)
+						if (ConstantsDll.PRODUCTROOTDIR == ConstantsDll.OptionTen)
 						{
 							StopButton.Cell.BackgroundColor = NSColor.FromRgb(24, 91, 215);
 						}
@@ -263,7 +263,7 @@ namespace MacMBoxExport
                         AlertStyle = NSAlertStyle.Informational,
                         InformativeText = ConstantsDll.SixFour + strFilenam,
                         Icon = NSImage.ImageNamed(NSImageName.Caution),
-                        MessageText = ConstantsDll.SixSix
+                        MessageText = ConstantsDll.MenuSixSix
                     };
                 }
                 else
@@ -334,7 +334,7 @@ namespace MacMBoxExport
 						{
 							StopButton.Cell.BackgroundColor = NSColor.FromRgb(55, 79, 117);
 						}
-						if (ConstantsDll.PRODUCTROOTDIR == ConstantsDll.Ten)
+						if (ConstantsDll.PRODUCTROOTDIR == ConstantsDll.OptionTen)
 						{
 							StopButton.Cell.BackgroundColor = NSColor.FromRgb(24, 91, 215);
 						}

@@ -200,7 +200,7 @@ namespace MacMBoxExport
 							ConstantsDll.mailMessageObj = null;
 							ConstantsDll.mboxLoadOptions = new MboxLoadOptions();
 
-							if (Constants.class1Obj.FourTwo(FilePathItem) == 1)
+							if (!Constants.class1Obj.seven(FilePathItem))
 							{
 								continue;
 							}
@@ -212,6 +212,7 @@ namespace MacMBoxExport
 								// to these rows by index, so the row must exist before the read
 								// loop starts.
 								ConstantsDll.TotMailCountList.Insert(ConstantsDll.iFileCount, ConstantsDll.iTotalMailCount);
+								Constants.class1Obj.GetTotalMailsCount();
 								ExportedStatusList.Insert(ConstantsDll.iFileCount, ConstantsDll.FiveFive);
 								ConstantsDll.TotExportedCountList.Insert(ConstantsDll.iFileCount, 0);
 								ConstantsDll.TotDupCountList.Insert(ConstantsDll.iFileCount, 0);
@@ -344,7 +345,7 @@ namespace MacMBoxExport
 									string strError = "";
 									// When FourSeven returns 1, the message is skipped and any
 									// file already written at MDFileName is removed.
-									if (Constants.class1Obj.FourSeven(ref strError, MDFileName) == 1)
+									if (!Constants.class1Obj.twonine(ref strError, MDFileName))
 									{
 										ConstantsDll.mailMessageObj = ConstantsDll.MBoxSRObj.ReadNextMessage();
 										if (System.IO.File.Exists(MDFileName))
@@ -571,7 +572,7 @@ namespace MacMBoxExport
 
 							try
 							{
-								if (Constants.class1Obj.FourTwo(FilePathItem) == 1)
+								if (!Constants.class1Obj.seven(FilePathItem))
 								{
 									continue;
 								}
@@ -586,6 +587,7 @@ namespace MacMBoxExport
 							try
 							{
 								ConstantsDll.TotMailCountList.Insert(ConstantsDll.iFileCount, ConstantsDll.iTotalMailCount);
+								Constants.class1Obj.GetTotalMailsCount();
 								ExportedStatusList.Insert(ConstantsDll.iFileCount, ConstantsDll.FiveFive);
 								ConstantsDll.TotExportedCountList.Insert(ConstantsDll.iFileCount, 0);
 								ConstantsDll.TotDupCountList.Insert(ConstantsDll.iFileCount, 0);
@@ -712,7 +714,7 @@ namespace MacMBoxExport
 									// five fills resultSet with the folders this message belongs
 									// to. Only folders that were chosen, meaning those listed in
 									// inputListFullDirPath, are kept.
-									Constants.class1Obj.five(ConstantsDll.mailMessageObj, FilePathItem, ref resultSet);
+									Constants.class1Obj.ParseMailFolderPaths(ConstantsDll.mailMessageObj, FilePathItem, ref resultSet);
 
 									List<string> resultSetFiltered = new List<string>();
 									for (int i = 0; i < resultSet.Count; i++)
@@ -771,7 +773,7 @@ namespace MacMBoxExport
 													continue;
 												}
 												string AttachmentPath = "";
-												if (!Constants.class1Obj.threethree(ref AttachmentPath, MDFileName, pathFirstPart, emlname))
+												if (Constants.class1Obj.MakeUniquePdfName(ref AttachmentPath, MDFileName, pathFirstPart, emlname))
 												{
 													Constants.class1Obj.eight();
 													if (System.IO.File.Exists(MDFileName))
@@ -1048,16 +1050,6 @@ namespace MacMBoxExport
 			// The saving log is written under the product folders on the Desktop, whichever way
 			// the export ended.
 			Constants.class1Obj.Save(logmsgpath);
-		}
-
-		/// <summary>
-		/// Writes a heading followed by a dash underline of the same length, so "Summary" is
-		/// underlined with 7 dashes.
-		/// </summary>
-		private static void WriteSection(StreamWriter sw, string title)
-		{
-			sw.WriteLine(title);
-			sw.WriteLine(new string('-', title.Length));
 		}
 	}
 }

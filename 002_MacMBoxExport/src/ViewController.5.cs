@@ -9,22 +9,6 @@ namespace MacMBoxExport
 	{
 		#region Functions
 		/// <summary>
-		/// Pads the name to 20 characters, left-aligned, so the values of successive items line up
-		/// in one column of the text report.
-		/// </summary>
-		static void WriteItem(StreamWriter sw, string name, object value)
-		{
-			sw.WriteLine(string.Format("{0,-20}: {1}", name, value));
-		}
-
-		static void WriteLine(StreamWriter sw, char ch)
-		{
-			// Writes a 70-character rule made of the given character, as a separator line in the
-			// same report.
-			sw.WriteLine(new string(ch, 70));
-		}
-
-		/// <summary>
 		/// Create folder failed alert.
 		/// </summary>
 		public void CreatFolderFailedAlert()
@@ -487,7 +471,7 @@ namespace MacMBoxExport
 							{
 								NextButton.Cell.BackgroundColor = NSColor.FromRgb(55, 79, 117);
 							}
-							if (ConstantsDll.PRODUCTROOTDIR == ConstantsDll.Ten)
+							if (ConstantsDll.PRODUCTROOTDIR == ConstantsDll.OptionTen)
 							{
 								NextButton.Cell.BackgroundColor = NSColor.FromRgb(24, 91, 215);
 							}
@@ -545,7 +529,7 @@ namespace MacMBoxExport
 							{
 								NextButton.Cell.BackgroundColor = NSColor.FromRgb(55, 79, 117);
 							}
-							if (ConstantsDll.PRODUCTROOTDIR == ConstantsDll.Ten)
+							if (ConstantsDll.PRODUCTROOTDIR == ConstantsDll.OptionTen)
 							{
 								NextButton.Cell.BackgroundColor = NSColor.FromRgb(24, 91, 215);
 							}
@@ -601,7 +585,7 @@ namespace MacMBoxExport
 							{
 								NextButton.Cell.BackgroundColor = NSColor.FromRgb(55, 79, 117);
 							}
-							if (ConstantsDll.PRODUCTROOTDIR == ConstantsDll.Ten)
+							if (ConstantsDll.PRODUCTROOTDIR == ConstantsDll.OptionTen)
 							{
 								NextButton.Cell.BackgroundColor = NSColor.FromRgb(24, 91, 215);
 							}
@@ -661,7 +645,7 @@ namespace MacMBoxExport
 							{
 								NextButton.Cell.BackgroundColor = NSColor.FromRgb(55, 79, 117);
 							}
-							if (ConstantsDll.PRODUCTROOTDIR == ConstantsDll.Ten)
+							if (ConstantsDll.PRODUCTROOTDIR == ConstantsDll.OptionTen)
 							{
 								NextButton.Cell.BackgroundColor = NSColor.FromRgb(24, 91, 215);
 							}
@@ -838,7 +822,7 @@ namespace MacMBoxExport
 			// Keeps the end day valid for the chosen month. SelectItem takes a zero-based item
 			// index, not a day title, so each target is one less than the day it selects when the
 			// list starts at day 1.
-			if (EMonth.SelectedItem.Title == ConstantsDll.TENNINETEEN)
+			if (EMonth.SelectedItem.Title == ConstantsDll.LabelTenNineteen)
 			{
 				// The year is parsed from the selected title, which must be numeric or int.Parse
 				// throws. The test has the usual leap-year shape: divisible by 4 but not by the
@@ -850,12 +834,12 @@ namespace MacMBoxExport
 				{
 					if (int.Parse(EDate.SelectedItem.Title) > ConstantsDll.TWNIDL)
 					{
-						EDate.SelectItem(ConstantsDll.TWEIDL);
+						EDate.SelectItem(ConstantsDll.TwentyDl);
 					}
 				}
 				else
 				{
-					if (int.Parse(EDate.SelectedItem.Title) > ConstantsDll.TWEIDL)
+					if (int.Parse(EDate.SelectedItem.Title) > ConstantsDll.TwentyDl)
 					{
 						// For non-leap years, index 27 is chosen, which is the 28th item.
 						EDate.SelectItem(27);

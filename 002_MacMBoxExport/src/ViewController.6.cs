@@ -36,14 +36,14 @@ namespace MacMBoxExport
                 // others cap at 28.
                 if (((i % ConstantsDll.FODL == 0) && (i % ConstantsDll.ONHUDL != 0)) || (i % 400 == 0))
                 {
-                    if (EMonth.SelectedItem.Title == ConstantsDll.TENNINETEEN)
+                    if (EMonth.SelectedItem.Title == ConstantsDll.LabelTenNineteen)
                     {
                         if (int.Parse(EDate.SelectedItem.Title) > ConstantsDll.TWNIDL)
                         {
                             try{
                                 // SelectItem takes a zero-based index, so this index selects the
                                 // day one greater than its value (day 29 in a leap February).
-                                EDate.SelectItem(ConstantsDll.TWEIDL);
+                                EDate.SelectItem(ConstantsDll.TwentyDl);
                             } catch(Exception exp){
                                 String stre = String.Format(ConstantsDll.One, exp);
                                 LogDll.WriteErrorLog(" " + stre + " in EC01"); 
@@ -53,9 +53,9 @@ namespace MacMBoxExport
                 }
                 else
                 {
-                    if (EMonth.SelectedItem.Title == ConstantsDll.TENNINETEEN)
+                    if (EMonth.SelectedItem.Title == ConstantsDll.LabelTenNineteen)
                     {
-                        if (int.Parse(EDate.SelectedItem.Title) > ConstantsDll.TWEIDL)
+                        if (int.Parse(EDate.SelectedItem.Title) > ConstantsDll.TwentyDl)
                         {
                             // Index 27 is the 28th entry, the last valid day of a non-leap
                             // February.
@@ -77,19 +77,19 @@ namespace MacMBoxExport
         {
             // Only the end-date popups are corrected here; the start-date popups use the
             // SMonth/SYear handlers, which repeat the same rules.
-            if (EMonth.SelectedItem.Title == ConstantsDll.TENNINETEEN)
+            if (EMonth.SelectedItem.Title == ConstantsDll.LabelTenNineteen)
             {
                 int i = int.Parse(EYear.SelectedItem.Title);
                 if (((i % 4 == 0) && (i % ConstantsDll.ONHUDL != 0)) || (i % 400 == 0))
                 {
                     if (int.Parse(EDate.SelectedItem.Title) > ConstantsDll.TWNIDL)
                     {
-                        EDate.SelectItem(ConstantsDll.TWEIDL);
+                        EDate.SelectItem(ConstantsDll.TwentyDl);
                     }
                 }
                 else
                 {
-                    if (int.Parse(EDate.SelectedItem.Title) > ConstantsDll.TWEIDL)
+                    if (int.Parse(EDate.SelectedItem.Title) > ConstantsDll.TwentyDl)
                     {
                         EDate.SelectItem(27);
                     }
@@ -256,7 +256,7 @@ namespace MacMBoxExport
                             {
                                 NextButton.Cell.BackgroundColor = NSColor.FromRgb(55, 79, 117); //55 79 117 #374F75
                             }
-                            if (ConstantsDll.PRODUCTROOTDIR == ConstantsDll.Ten)
+                            if (ConstantsDll.PRODUCTROOTDIR == ConstantsDll.OptionTen)
                             {
                                 NextButton.Cell.BackgroundColor = NSColor.FromRgb(24, 91, 215); // 24 91 215   #185BD7
                             }
@@ -345,10 +345,10 @@ namespace MacMBoxExport
                     // are checked.
                     GETTab31Settings();
                     GETTab31SettingsS();
-                    if (ConstantsDll.T3C1)
+                    if (ConstantsDll.Tab3Column1)
                     {
                         // The else-if chain reports only the first empty enabled filter per click.
-                        if (ConstantsDll.T3C12 && Tab31FromSText.StringValue.Length < 1)
+                        if (ConstantsDll.Tab3Column12 && Tab31FromSText.StringValue.Length < 1)
                         {
                             NSAlert alert = new NSAlert()
                             {
@@ -360,7 +360,7 @@ namespace MacMBoxExport
                             alert.RunModal();
                             return;
                         }
-                        else if (ConstantsDll.T3C13 && Tab31ToSText.StringValue.Length < 1)
+                        else if (ConstantsDll.Tab3Column13 && Tab31ToSText.StringValue.Length < 1)
                         {
                             NSAlert alert = new NSAlert()
                             {
@@ -372,7 +372,7 @@ namespace MacMBoxExport
                             alert.RunModal();
                             return;
                         }
-                        else if (ConstantsDll.T3C14 && Tab31SubSText.StringValue.Length < 1)
+                        else if (ConstantsDll.Tab3Column14 && Tab31SubSText.StringValue.Length < 1)
                         {
                             NSAlert alert = new NSAlert()
                             {
@@ -531,19 +531,19 @@ namespace MacMBoxExport
         [Action("SDateClick:")]
         void SDateClick(NSObject sender)
         {
-            if (SMonth.SelectedItem.Title == ConstantsDll.TENNINETEEN)
+            if (SMonth.SelectedItem.Title == ConstantsDll.LabelTenNineteen)
             {
                 int i = int.Parse(SYear.SelectedItem.Title);
                 if (((i % 4 == 0) && (i % ConstantsDll.ONHUDL != 0)) || (i % 400 == 0))
                 {
                     if (int.Parse(SDate.SelectedItem.Title) > ConstantsDll.TWNIDL)
                     {
-                        SDate.SelectItem(ConstantsDll.TWEIDL);
+                        SDate.SelectItem(ConstantsDll.TwentyDl);
                     }
                 }
                 else
                 {
-                    if (int.Parse(SDate.SelectedItem.Title) > ConstantsDll.TWEIDL)
+                    if (int.Parse(SDate.SelectedItem.Title) > ConstantsDll.TwentyDl)
                     {
                         SDate.SelectItem(27);
                     }
@@ -583,19 +583,19 @@ namespace MacMBoxExport
         [Action("SMonthClick:")]
         void SMonthClick(NSObject sender)
         {
-            if (SMonth.SelectedItem.Title == ConstantsDll.TENNINETEEN)
+            if (SMonth.SelectedItem.Title == ConstantsDll.LabelTenNineteen)
             {
                 int i = int.Parse(SYear.SelectedItem.Title);
                 if (((i % 4 == 0) && (i % ConstantsDll.ONHUDL != 0)) || (i % 400 == 0))
                 {
                     if (int.Parse(SDate.SelectedItem.Title) > ConstantsDll.TWNIDL)
                     {
-                        SDate.SelectItem(ConstantsDll.TWEIDL);
+                        SDate.SelectItem(ConstantsDll.TwentyDl);
                     }
                 }
                 else
                 {
-                    if (int.Parse(SDate.SelectedItem.Title) > ConstantsDll.TWEIDL)
+                    if (int.Parse(SDate.SelectedItem.Title) > ConstantsDll.TwentyDl)
                     {
                         SDate.SelectItem(27);
                     }
@@ -688,13 +688,13 @@ namespace MacMBoxExport
                 int i = int.Parse(SYear.SelectedItem.Title);
                 if (((i % 4 == 0) && (i % ConstantsDll.ONHUDL != 0)) || (i % 400 == 0))
                 {
-                    if (SMonth.SelectedItem.Title == ConstantsDll.TENNINETEEN)
+                    if (SMonth.SelectedItem.Title == ConstantsDll.LabelTenNineteen)
                     {
                         if (int.Parse(SDate.SelectedItem.Title) > ConstantsDll.TWNIDL)
                         {
                             try
                             {
-                                SDate.SelectItem(ConstantsDll.TWEIDL); 
+                                SDate.SelectItem(ConstantsDll.TwentyDl); 
                             }
                             catch
                             {
@@ -711,9 +711,9 @@ namespace MacMBoxExport
                 }
                 else
                 {
-                    if (SMonth.SelectedItem.Title == ConstantsDll.TENNINETEEN)
+                    if (SMonth.SelectedItem.Title == ConstantsDll.LabelTenNineteen)
                     {
-                        if (int.Parse(SDate.SelectedItem.Title) > ConstantsDll.TWEIDL)
+                        if (int.Parse(SDate.SelectedItem.Title) > ConstantsDll.TwentyDl)
                         {
                             SDate.SelectItem(27);
                         }

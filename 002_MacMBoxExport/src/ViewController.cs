@@ -337,19 +337,19 @@ namespace MacMBoxExport
 				// product falls back to trial.
 				if (Constants.class1Obj.ReadLicFromConfigFile(ref ConstantsDll.strProdTypeG, ref ConstantsDll.strEmailG, ref ConstantsDll.strLicG) != 0)
 				{
-					ConstantsDll.strProdTypeG = "PRODUCT_TRIAL";
-					strProductType = "PRODUCT_TRIAL";
+					ConstantsDll.strProdTypeG = ConstantsDll.Three;
+					strProductType = ConstantsDll.Three;
 				}
 				strProductType = ConstantsDll.strProdTypeG;
 				// For this licence type the licence is verified offline. Any result other than
 				// Success falls back to trial.
-				if (ConstantsDll.strProdTypeG != "" + ConstantsDll.Three + "" && ConstantsDll.LT == ConstantsDll.NINE24)
+				if (ConstantsDll.strProdTypeG != "" + ConstantsDll.Three + "" && ConstantsDll.LabelText == ConstantsDll.NINE24)
 				{
 					string strFetchMsgTab1;
-					if (((ActivateLicDlg.ActivationStatus)(ActivateLicDlg.VerifyOfflineLicence(out strFetchMsgTab1))) != ActivateLicDlg.ActivationStatus.Success)
+					if (ActivateLicDlg.VerifyOfflineLicence(out strFetchMsgTab1) != ActivateLicDlg.OfflineLicenceState.Valid)
 					{
-						ConstantsDll.strProdTypeG = "PRODUCT_TRIAL";
-						strProductType = "PRODUCT_TRIAL";
+						ConstantsDll.strProdTypeG = ConstantsDll.Three;
+						strProductType = ConstantsDll.Three;
 					}
 				}
 				else if (ConstantsDll.strProdTypeG != ConstantsDll.Three)
@@ -395,8 +395,8 @@ namespace MacMBoxExport
 							Constants.class1Obj.ActivateLic(1, "", "", 0);
 						}
 						catch { }
-						ConstantsDll.strProdTypeG = "PRODUCT_TRIAL";
-						strProductType = "PRODUCT_TRIAL";
+						ConstantsDll.strProdTypeG = ConstantsDll.Three;
+						strProductType = ConstantsDll.Three;
 					}
 				}
 				// The edition decides which options are available. Standard disables the first PDF

@@ -3,7 +3,6 @@ using System.IO;
 using System.Collections.Generic;
 using Foundation;
 using AppKit;
-using Constant;
 using Aspose.Email.Storage.Mbox;
 using System.Text;
 using Aspose.Email.Mime;
