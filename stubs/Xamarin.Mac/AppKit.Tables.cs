@@ -16,7 +16,7 @@ namespace AppKit
     {
         readonly List<nuint> indexes;
 
-        public NSIndexSet(IEnumerable<nuint> indexes)
+        internal NSIndexSet(IEnumerable<nuint> indexes)
         {
             this.indexes = indexes.Distinct().OrderBy(i => i).ToList();
         }
@@ -31,7 +31,6 @@ namespace AppKit
     public class NSTableColumn : NSObject
     {
         public string Title { get; set; } = "";
-        public string Identifier { get; set; }
         public nfloat Width { get; set; } = 100;
         public nfloat MinWidth { get; set; } = 10;
         public nfloat MaxWidth { get; set; } = 1000;
@@ -43,20 +42,8 @@ namespace AppKit
 
     public class NSTableCellView : NSView
     {
-        NSTextField textField;
-        NSImageView imageView;
-
-        public NSTextField TextField
-        {
-            get => textField;
-            set => textField = value;
-        }
-
-        public NSImageView ImageView
-        {
-            get => imageView;
-            set => imageView = value;
-        }
+        public NSTextField TextField { get; set; }
+        public NSImageView ImageView { get; set; }
     }
 
     public class NSTableViewDataSource : NSObject
@@ -87,10 +74,9 @@ namespace AppKit
         public virtual NSView GetView(NSOutlineView outlineView, NSTableColumn tableColumn, NSObject item) => null;
     }
 
-    // One shown row: its item (outline views), its depth and the cell view of each column.
+    // One shown row: its depth (outline views) and the cell view of each column.
     internal class TableRow
     {
-        public NSObject Item;
         public int Level;
         public NSView[] Cells;
     }
@@ -114,10 +100,7 @@ namespace AppKit
         public NSScrollView EnclosingScrollView { get; internal set; }
         public NSTableViewColumnAutoresizingStyle ColumnAutoresizingStyle { get; set; }
         public bool AllowsColumnResizing { get; set; }
-        public bool AllowsMultipleSelection { get; set; } = true;
         public CGSize IntercellSpacing { get; set; } = new CGSize(3, 2);
-        public nint RowCount => Rows.Count;
-        public nint SelectedRow => selected.Count > 0 ? (nint)selected[0] : -1;
         public NSIndexSet SelectedRows => new NSIndexSet(selected);
 
         public NSTableColumn[] TableColumns() => columns.ToArray();
@@ -150,26 +133,22 @@ namespace AppKit
         public virtual void ReloadData()
         {
             Rows.Clear();
-            selected.Clear();
             var count = DataSource?.GetRowCount(this) ?? 0;
             for (nint row = 0; row < count; row++)
                 Rows.Add(new TableRow { Cells = columns.Select(c => Delegate?.GetViewForItem(this, c, row)).ToArray() });
+            selected.RemoveAll(r => (int)r >= Rows.Count);
         }
 
-        public void SelectRows(IEnumerable<nuint> rows, bool byExtendingSelection)
+        // The user's selection (console "row"): rows the delegate lets be selected.
+        internal void SelectRows(IEnumerable<nuint> rows)
         {
-            if (!byExtendingSelection)
-                selected.Clear();
+            selected.Clear();
             foreach (var row in rows)
             {
                 if ((int)row < Rows.Count && (Delegate?.ShouldSelectRow(this, (nint)row) ?? true))
                     selected.Add(row);
             }
         }
-
-        public void DeselectAll(NSObject sender) => selected.Clear();
-
-        internal NSView CellView(int row, int column) => Rows[row].Cells[column];
     }
 
     public class NSOutlineView : NSTableView
@@ -199,10 +178,6 @@ namespace AppKit
             ReloadData();
         }
 
-        public void CollapseItem(NSObject item) => expanded.Remove(item);
-
-        public bool IsItemExpanded(NSObject item) => expanded.Contains(item);
-
         // The rows shown: each child of an expanded item (the top level always), depth first.
         void AddChildren(NSObject parent, int level)
         {
@@ -214,7 +189,6 @@ namespace AppKit
                 var item = DataSource.GetChild(this, i, parent);
                 Rows.Add(new TableRow
                 {
-                    Item = item,
                     Level = level,
                     Cells = TableColumns().Select(c => Delegate?.GetView(this, c, item)).ToArray()
                 });

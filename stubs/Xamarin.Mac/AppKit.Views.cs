@@ -26,7 +26,6 @@ namespace AppKit
     public enum NSTextAlignment : ulong { Left = 0, Right = 1, Center = 2 }
     public enum NSBorderType : ulong { NoBorder = 0, LineBorder = 1, BezelBorder = 2 }
     public enum NSRectEdge : ulong { MinXEdge = 0, MinYEdge = 1, MaxXEdge = 2, MaxYEdge = 3 }
-    public enum NSProgressIndicatorStyle : ulong { Bar = 0, Spinning = 1 }
 
     [Flags]
     public enum NSViewResizingMask : ulong
@@ -85,7 +84,6 @@ namespace AppKit
         public NSViewResizingMask AutoresizingMask { get; set; }
         public bool PostsFrameChangedNotifications { get; set; }
         public CALayer Layer { get; set; }
-        public bool NeedsDisplay { get; set; }
         public nint Tag { get; set; }
 
         // The window shows the view when the view sits in its content view tree.
@@ -144,9 +142,6 @@ namespace AppKit
             Superview?.subviews.Remove(this);
             Superview = null;
         }
-
-        // Views and tab items below this one, for finding controls by name or title.
-        internal virtual IEnumerable<NSView> Children => subviews;
     }
 
     public class NSCell : NSObject
@@ -212,12 +207,6 @@ namespace AppKit
             set => StringValue = value.ToString();
         }
 
-        public int IntValue
-        {
-            get => (int)DoubleValue;
-            set => StringValue = value.ToString();
-        }
-
         // The text a click or a search by title matches.
         internal virtual string TitleText
         {
@@ -229,6 +218,8 @@ namespace AppKit
         internal string ActionSelector { get; set; }
         internal object ActionTarget { get; set; }
         internal Action Segue { get; set; }
+
+        public virtual void PerformClick(NSObject sender) => SendAction();
 
         // What a press does: the Activated event when one is attached (Xamarin routes the action
         // to it then), else the storyboard action, else the storyboard segue.
@@ -258,7 +249,7 @@ namespace AppKit
         }
 
         public NSButtonCell Cell { get; protected set; }
-        public NSButtonType ButtonType { get; private set; } = NSButtonType.MomentaryPushIn;
+        internal NSButtonType ButtonType { get; private set; } = NSButtonType.MomentaryPushIn;
         public NSCellStateValue State { get; set; }
         public bool AllowsMixedState { get; set; }
         public bool Bordered { get; set; } = true;
@@ -286,12 +277,18 @@ namespace AppKit
         internal bool IsCheckBox => ButtonType == NSButtonType.Switch || ButtonType == NSButtonType.Radio;
 
         // A press: a check box or radio button changes its state first, as AppKit does.
-        public void PerformClick(NSObject sender)
+        public override void PerformClick(NSObject sender)
         {
             if (ButtonType == NSButtonType.Switch)
                 State = State == NSCellStateValue.On ? NSCellStateValue.Off : NSCellStateValue.On;
             else if (ButtonType == NSButtonType.Radio)
+            {
+                // Radio buttons sharing a superview form one group.
+                foreach (var other in Superview?.Subviews.OfType<NSButton>() ?? Enumerable.Empty<NSButton>())
+                    if (other.ButtonType == NSButtonType.Radio)
+                        other.State = NSCellStateValue.Off;
                 State = NSCellStateValue.On;
+            }
             SendAction();
         }
     }
@@ -315,7 +312,6 @@ namespace AppKit
         public bool DrawsBackground { get; set; }
         public NSColor BackgroundColor { get; set; }
         public NSColor TextColor { get; set; }
-        public string PlaceholderString { get; set; }
     }
 
     public class NSSecureTextField : NSTextField
@@ -333,7 +329,6 @@ namespace AppKit
         public bool Editable { get; set; } = true;
         public bool Selectable { get; set; } = true;
         public NSColor TextColor { get; set; }
-        public NSColor BackgroundColor { get; set; }
         public NSFont Font { get; set; }
     }
 
@@ -359,14 +354,12 @@ namespace AppKit
         public new NSPopUpButtonCell Cell => (NSPopUpButtonCell)base.Cell;
         public NSRectEdge PreferredEdge { get; set; }
         public nint IndexOfSelectedItem { get; private set; } = -1;
-        public NSMenuItem SelectedItem => IndexOfSelectedItem >= 0 && IndexOfSelectedItem < items.Count ? items[(int)IndexOfSelectedItem] : null;
-        public string TitleOfSelectedItem => SelectedItem?.Title;
+        public NSMenuItem SelectedItem => IndexOfSelectedItem >= 0 ? items[(int)IndexOfSelectedItem] : null;
         public nint ItemCount => items.Count;
-        public NSMenuItem[] Items() => items.ToArray();
 
         public override string Title
         {
-            get => TitleOfSelectedItem ?? "";
+            get => SelectedItem?.Title ?? "";
             set => SelectItem(value);
         }
 
@@ -392,44 +385,24 @@ namespace AppKit
         public void SelectItem(nint index) => IndexOfSelectedItem = index >= 0 && index < items.Count ? index : -1;
 
         public void SelectItem(string title) => IndexOfSelectedItem = items.FindIndex(i => i.Title == title);
-
-        public NSMenuItem ItemAtIndex(nint index) => items[(int)index];
     }
 
     public class NSComboBox : NSTextField
     {
-        readonly List<string> items = new List<string>();
-
-        public nint SelectedIndex { get; private set; } = -1;
-        public nint Count => items.Count;
-
-        public void Add(NSObject value) => items.Add(value.ToString());
-
-        public void RemoveAll()
-        {
-            items.Clear();
-            SelectedIndex = -1;
-        }
-
-        public void SelectItem(nint index)
-        {
-            SelectedIndex = index;
-            StringValue = index >= 0 && index < items.Count ? items[(int)index] : "";
-        }
     }
 
     public class NSProgressIndicator : NSView
     {
         public double DoubleValue { get; set; }
-        public double MinValue { get; set; }
-        public double MaxValue { get; set; } = 100;
-        public bool Indeterminate { get; set; }
-        public NSProgressIndicatorStyle Style { get; set; }
-        public bool Animating { get; private set; }
 
-        public void StartAnimation(NSObject sender) => Animating = true;
+        // Nothing is drawn, so there is nothing to animate.
+        public void StartAnimation(NSObject sender)
+        {
+        }
 
-        public void StopAnimation(NSObject sender) => Animating = false;
+        public void StopAnimation(NSObject sender)
+        {
+        }
     }
 
     public class NSBox : NSView
@@ -454,18 +427,13 @@ namespace AppKit
 
     public class NSClipView : NSView
     {
-        public NSView DocumentView { get; set; }
-
-        internal override IEnumerable<NSView> Children => base.Children.Concat(DocumentView != null ? new[] { DocumentView } : new NSView[0]);
     }
 
     public class NSScrollView : NSView
     {
-        NSClipView contentView = new NSClipView();
-
         public NSScrollView()
         {
-            AddSubview(contentView);
+            AddSubview(ContentView);
         }
 
         public NSScrollView(CGRect frame) : this()
@@ -473,26 +441,18 @@ namespace AppKit
             Frame = frame;
         }
 
-        public NSClipView ContentView
-        {
-            get => contentView;
-            set
-            {
-                contentView.RemoveFromSuperview();
-                contentView = value;
-                AddSubview(value);
-            }
-        }
+        public NSClipView ContentView { get; } = new NSClipView();
 
+        // The scrolled view sits in the clip view.
         public NSView DocumentView
         {
-            get => contentView.DocumentView;
+            get => ContentView.Subviews.FirstOrDefault();
             set
             {
-                contentView.DocumentView = value;
+                DocumentView?.RemoveFromSuperview();
+                ContentView.AddSubview(value);
                 if (value is NSTableView table)
                     table.EnclosingScrollView = this;
-                contentView.AddSubview(value);
             }
         }
 
@@ -503,10 +463,21 @@ namespace AppKit
 
     public class NSTabViewItem : NSObject
     {
+        NSView view = new NSView();
+
         public string Label { get; set; }
-        public NSView View { get; set; } = new NSView();
-        public NSTabView TabView { get; internal set; }
-        public string Identifier { get; set; }
+        internal NSTabView TabView { get; set; }
+
+        public NSView View
+        {
+            get => view;
+            set
+            {
+                view.RemoveFromSuperview();
+                view = value;
+                TabView?.AddSubview(value);
+            }
+        }
     }
 
     public class NSTabView : NSView
@@ -520,7 +491,6 @@ namespace AppKit
         {
             items.Add(item);
             item.TabView = this;
-            item.View.RemoveFromSuperview();
             AddSubview(item.View);
             if (Selected == null)
                 Selected = item;
@@ -529,7 +499,5 @@ namespace AppKit
         public NSTabViewItem Item(nint index) => items[(int)index];
 
         public void Select(NSTabViewItem item) => Selected = item;
-
-        public void SelectAt(nint index) => Selected = items[(int)index];
     }
 }

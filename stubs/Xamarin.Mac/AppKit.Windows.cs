@@ -18,20 +18,20 @@ namespace AppKit
 
     public class NSColor : NSObject
     {
-        NSColor(double r, double g, double b)
+        NSColor(double r, double g, double b, double alpha = 1)
         {
-            CGColor = new CGColor(r, g, b, 1);
+            CGColor = new CGColor(r, g, b, alpha);
         }
 
         public CGColor CGColor { get; }
 
-        public static NSColor FromRgb(nfloat red, nfloat green, nfloat blue) => new NSColor(red, green, blue);
+        public static NSColor FromRgb(int red, int green, int blue) => new NSColor(red / 255.0, green / 255.0, blue / 255.0);
 
         public static NSColor Black => new NSColor(0, 0, 0);
         public static NSColor White => new NSColor(1, 1, 1);
         public static NSColor Red => new NSColor(1, 0, 0);
         public static NSColor LightGray => new NSColor(2 / 3.0, 2 / 3.0, 2 / 3.0);
-        public static NSColor Clear => new NSColor(0, 0, 0);
+        public static NSColor Clear => new NSColor(0, 0, 0, 0);
         public static NSColor Label => Black;
         public static NSColor DisabledControlText => LightGray;
     }
@@ -73,7 +73,6 @@ namespace AppKit
     {
         public static NSScreen MainScreen { get; } = new NSScreen();
 
-        public CGRect Frame => new CGRect(0, 0, 1440, 900);
         public CGRect VisibleFrame => new CGRect(0, 0, 1440, 875);
     }
 
@@ -96,14 +95,7 @@ namespace AppKit
 
         public NSApplicationDelegate Delegate { get; set; }
 
-        // Open windows, front last.
-        public NSWindow[] Windows => Host.Windows.ToArray();
-
         public NSWindow MainWindow => Host.Windows.FirstOrDefault(w => w.Kind == "main");
-
-        public NSWindow KeyWindow => Host.Windows.LastOrDefault();
-
-        public NSWindow ModalWindow => Host.ModalWindows.LastOrDefault();
 
         public static void Init()
         {
@@ -111,11 +103,11 @@ namespace AppKit
 
         public static void Main(string[] args) => Host.Launch(args);
 
-        public nint RunModalForWindow(NSWindow window) => Host.RunModal(window);
-
-        public void StopModal() => StopModalWithCode(-1000);
-
-        public void StopModalWithCode(nint code) => Host.StopModal(code);
+        // Presenting a modal window does not block here, so there is no modal loop to stop; the
+        // window stays until its controller closes it.
+        public void StopModal()
+        {
+        }
 
         public void Terminate(NSObject sender)
         {
@@ -207,9 +199,7 @@ namespace AppKit
 
         public CGRect ContentRectFor(CGRect frame) => new CGRect(frame.X, frame.Y, frame.Width, frame.Height - 22);
 
-        public CGRect FrameRectFor(CGRect contentRect) => new CGRect(contentRect.X, contentRect.Y, contentRect.Width, contentRect.Height + 22);
-
-        public void SetContentSize(CGSize size) => SetFrame(FrameRectFor(new CGRect(Frame.Location, size)), true, false);
+        public void SetContentSize(CGSize size) => SetFrame(new CGRect(Frame.X, Frame.Y, size.Width, size.Height + 22), true, false);
 
         // The content view follows the frame, and the delegate hears of the resize.
         public void SetFrame(CGRect frame, bool display, bool animate)
@@ -219,10 +209,6 @@ namespace AppKit
             contentView?.LayoutSubtreeIfNeeded();
             (Delegate as NSWindowDelegate)?.DidResize(new NSNotification("NSWindowDidResizeNotification", this));
         }
-
-        public void MakeKeyAndOrderFront(NSObject sender) => Host.Show(this, Kind);
-
-        public void OrderFront(NSObject sender) => Host.Show(this, Kind);
 
         // The close button: the delegate may refuse.
         public void PerformClose(NSObject sender)
@@ -239,37 +225,18 @@ namespace AppKit
 
     public class NSWindowController : NSObject
     {
-        public NSWindowController()
-        {
-        }
-
-        protected NSWindowController(IntPtr handle) : base(handle)
-        {
-        }
-
         public NSWindow Window { get; set; }
-        public NSViewController ContentViewController
-        {
-            get => Window?.ContentViewController;
-            set => Window.ContentViewController = value;
-        }
-
-        public void ShowWindow(NSObject sender) => Host.Show(Window, "window");
-
-        public void Close() => Window?.Close();
     }
 
     public class NSStoryboardSegue : NSObject
     {
-        public NSStoryboardSegue(string identifier, NSObject source, NSObject destination)
+        public NSStoryboardSegue(string identifier, NSObject destination)
         {
             Identifier = identifier;
-            SourceController = source;
             DestinationController = destination;
         }
 
         public string Identifier { get; }
-        public NSObject SourceController { get; }
         public NSObject DestinationController { get; }
     }
 
@@ -305,11 +272,6 @@ namespace AppKit
         public string Title { get; set; }
         public CGSize PreferredContentSize { get; set; }
         public virtual NSObject RepresentedObject { get; set; }
-        public NSViewController PresentingViewController { get; internal set; }
-        public NSStoryboard Storyboard { get; internal set; }
-
-        // Segues written in the storyboard for this controller, by identifier.
-        internal Dictionary<string, Func<NSViewController>> Segues { get; } = new Dictionary<string, Func<NSViewController>>();
 
         // The view loads on first use: from the storyboard, or LoadView. ViewDidLoad follows.
         public NSView View
@@ -328,8 +290,6 @@ namespace AppKit
             }
             set => view = value;
         }
-
-        internal bool ViewLoaded => viewLoaded;
 
         public virtual void LoadView()
         {
@@ -351,28 +311,13 @@ namespace AppKit
         {
         }
 
-        public virtual void ViewDidDisappear()
-        {
-        }
-
         public virtual void PrepareForSegue(NSStoryboardSegue segue, NSObject sender)
         {
         }
 
-        // Looks up the storyboard segue, lets the source prepare it, then shows the destination
-        // as a modal window, as a "modal" segue does.
-        public virtual void PerformSegue(string identifier, NSObject sender)
-        {
-            if (!Segues.TryGetValue(identifier, out var make))
-                throw new InvalidOperationException("Receiver has no segue with identifier '" + identifier + "'");
-            var destination = make();
-            PrepareForSegue(new NSStoryboardSegue(identifier, this, destination), sender);
-            PresentViewControllerAsModalWindow(destination);
-        }
+        public void PresentViewControllerAsModalWindow(NSViewController controller) => Host.Present(controller, "modal");
 
-        public void PresentViewControllerAsModalWindow(NSViewController controller) => Host.Present(this, controller, "modal");
-
-        public void PresentViewControllerAsSheet(NSViewController controller) => Host.Present(this, controller, "sheet");
+        public void PresentViewControllerAsSheet(NSViewController controller) => Host.Present(controller, "sheet");
 
         public void DismissViewController(NSViewController controller) => controller.View.Window?.Close();
     }
@@ -385,7 +330,6 @@ namespace AppKit
         public string MessageText { get; set; } = "";
         public string InformativeText { get; set; } = "";
         public NSImage Icon { get; set; }
-        public NSWindow Window { get; } = new NSWindow();
 
         public NSButton AddButton(string title)
         {
@@ -401,27 +345,17 @@ namespace AppKit
             var answer = Host.Alert(this, "SHEET", buttons);
             MainLoop.Post(() => handler?.Invoke(answer));
         }
-
-        public void BeginSheetForResponse(NSWindow window, Action<nint> handler) => BeginSheet(window, handler);
     }
 
-    public class NSSavePanel : NSObject
-    {
-        public bool CanCreateDirectories { get; set; }
-        public NSUrl Url => Urls.FirstOrDefault();
-        public NSUrl[] Urls { get; protected set; } = new NSUrl[0];
-        public string Title { get; set; }
-        public string Message { get; set; }
-    }
-
-    public class NSOpenPanel : NSSavePanel
+    public class NSOpenPanel : NSObject
     {
         public static NSOpenPanel OpenPanel => new NSOpenPanel();
 
         public bool CanChooseFiles { get; set; } = true;
         public bool CanChooseDirectories { get; set; }
         public bool AllowsMultipleSelection { get; set; }
-        public string[] AllowedFileTypes { get; set; }
+        public NSUrl Url => Urls.FirstOrDefault();
+        public NSUrl[] Urls { get; private set; } = new NSUrl[0];
 
         // OK (1) with the paths of the console's last "open", or Cancel (0).
         public nint RunModal()
@@ -452,7 +386,5 @@ namespace AppKit
             values[type] = value;
             return true;
         }
-
-        public string GetStringForType(string type) => values.TryGetValue(type, out var v) ? v : null;
     }
 }

@@ -86,25 +86,21 @@ namespace CoreGraphics
         public nfloat Y => Location.Y;
         public nfloat Width => Size.Width;
         public nfloat Height => Size.Height;
-        public nfloat Top => Location.Y;
-        public nfloat Bottom => Location.Y + Size.Height;
-        public nfloat Left => Location.X;
-        public nfloat Right => Location.X + Size.Width;
-        public nfloat GetMinX() => Location.X;
-        public nfloat GetMaxX() => Right;
-        public nfloat GetMinY() => Location.Y;
-        public nfloat GetMaxY() => Bottom;
-
-        public static readonly CGRect Empty = new CGRect();
     }
 
     public class CGColor
     {
         public CGColor(double red, double green, double blue, double alpha)
         {
-            Components = new[] { red, green, blue, alpha };
+            Red = red;
+            Green = green;
+            Blue = blue;
+            Alpha = alpha;
         }
 
-        public double[] Components { get; }
+        public double Red { get; }
+        public double Green { get; }
+        public double Blue { get; }
+        public double Alpha { get; }
     }
 }

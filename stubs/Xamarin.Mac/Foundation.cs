@@ -50,8 +50,6 @@ namespace Foundation
         {
         }
 
-        public IntPtr Handle => IntPtr.Zero;
-
         public virtual void AwakeFromNib()
         {
         }
@@ -184,7 +182,9 @@ namespace Foundation
     {
         public static NSBundle MainBundle { get; } = new NSBundle();
 
-        public string ResourcePath => AppContext.BaseDirectory;
+        // The program's Resources folder (as in an app bundle), else the program's own folder.
+        public string ResourcePath => System.IO.Directory.Exists(System.IO.Path.Combine(AppContext.BaseDirectory, "Resources"))
+            ? System.IO.Path.Combine(AppContext.BaseDirectory, "Resources") : AppContext.BaseDirectory;
 
         public string PathForResource(string name, string type)
         {
