@@ -1,0 +1,66 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+
+namespace MacMBoxExport.Tests
+{
+    /// <summary>
+    /// Starts the built program as its users run it, with HOME at a temp folder with a Desktop
+    /// folder, writes the console commands to it and returns what it printed.
+    /// </summary>
+    public sealed class ProgramRunner
+    {
+        public readonly string Home = TestHome.NewHome();
+
+        public string Desktop => Path.Combine(Home, "Desktop");
+
+        public static string ProgramDll
+        {
+            get
+            {
+                var dir = new DirectoryInfo(AppContext.BaseDirectory);
+                string tfm = dir.Name, config = dir.Parent.Name;
+                while (!File.Exists(Path.Combine(dir.FullName, "MacMBoxExport.sln")))
+                    dir = dir.Parent;
+                return Path.Combine(dir.FullName, "002_MacMBoxExport", "bin", config, tfm, "MacMBoxExport.dll");
+            }
+        }
+
+        public string Run(params string[] commands)
+        {
+            var info = new ProcessStartInfo("dotnet", "\"" + ProgramDll + "\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                WorkingDirectory = Home
+            };
+            info.Environment["HOME"] = Home;
+            info.Environment.Remove("XDG_CONFIG_HOME");
+            using (var process = Process.Start(info))
+            {
+                var error = process.StandardError.ReadToEndAsync();
+                process.StandardInput.Write(string.Join("\n", commands) + "\n");
+                process.StandardInput.Close();
+                var output = process.StandardOutput.ReadToEndAsync();
+                if (!process.WaitForExit(240000))
+                {
+                    process.Kill(true);
+                    throw new TimeoutException("The program did not end:\n" + output.Result);
+                }
+                return output.Result + error.Result;
+            }
+        }
+
+        /// <summary>
+        /// Every line of the error logs the program wrote under Desktop.
+        /// </summary>
+        public string ErrorLog()
+        {
+            return string.Join("\n", Directory.GetFiles(Desktop, "*.txt", SearchOption.AllDirectories)
+                .Where(f => !f.EndsWith("SavingLog.txt")).Select(File.ReadAllText));
+        }
+    }
+}
