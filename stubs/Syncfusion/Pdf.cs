@@ -15,9 +15,15 @@ namespace Syncfusion.Pdf
         internal PdfSharpCore.Pdf.PdfDocument Doc;
         internal List<PdfPageBase> DrawnPages = new List<PdfPageBase>();
 
-        // Appends every page of the PDF in the stream to the end of dest.
+        // Appends every page of the PDF in the stream to the end of dest. A still empty dest takes
+        // the first PDF whole, so that its embedded files and other document parts are kept.
         public static void Merge(PdfDocumentBase dest, Stream source)
         {
+            if (dest.Doc.PageCount == 0 && dest.DrawnPages.Count == 0)
+            {
+                dest.Doc = PdfReader.Open(source, PdfDocumentOpenMode.Modify);
+                return;
+            }
             var src = PdfReader.Open(source, PdfDocumentOpenMode.Import);
             foreach (var page in src.Pages)
             {
@@ -27,10 +33,7 @@ namespace Syncfusion.Pdf
 
         public void Save(Stream stream)
         {
-            foreach (var page in DrawnPages)
-            {
-                page.EndDrawing();
-            }
+            Dispose();
             Doc.Save(stream, false);
         }
 
@@ -39,6 +42,7 @@ namespace Syncfusion.Pdf
             Dispose();
         }
 
+        // Ends drawing on every page, which writes what was drawn into the page.
         public void Dispose()
         {
             foreach (var page in DrawnPages)
