@@ -832,10 +832,10 @@ namespace MacMBoxExport
                     {
                         string path = url.Path;
                         string pathbackup = path;
-                        // Folders are stored in inputList with a "_D" suffix to tell them from
-                        // files, while the table shows the plain path; FindFileInInputList is
+                        // Folders are stored in inputList with the EightThree suffix the scan
+                        // looks for, while the table shows the plain path; FindFileInInputList is
                         // therefore checked against the suffixed form.
-                        path = path + "_D";
+                        path = path + ConstantsDll.EightThree;
                         if (!FindFileInInputList(path))
                         {
                             inputList.Add(path);

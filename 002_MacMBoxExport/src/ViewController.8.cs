@@ -429,6 +429,7 @@ namespace MacMBoxExport
                          // The new state is pushed to all descendants, then the whole outline is
                          // reloaded so every row rereads its node's state.
                          ShowAllNodes(NodeObj, NodeObj.State);
+                         ShowAllParent(NodeObj.Parent, NodeObj.State);
                          outlineView.ReloadData();
                      };
                 }

@@ -67,10 +67,8 @@ namespace MacMBoxExport
 					if ((item.EndsWith(ConstantsDll.EightThree, StringComparison.Ordinal)))
 					{
 						hitCount = item.Length;
-						// The last two characters (the marker) are cut off to get the directory
-						// path. For example, a 20-character item gives the first 18 characters as
-						// the path.
-						rootDir = item.Remove(hitCount - 2);
+						// The marker is cut off the end to get the directory path.
+						rootDir = item.Remove(hitCount - ConstantsDll.EightThree.Length);
 						SearchPattern = "*.*";
 						// EnumerateFiles is lazy, so files are read one by one while the loop
 						// runs. Unreadable subfolders surface as exceptions during iteration, not
