@@ -114,7 +114,7 @@ namespace MacMBoxExport
 		[Action ("AboutBoxURL1:")]
 		void AboutBoxURL1 (Foundation.NSObject sender) {
 			try {
-				Process.Start (ConstantsDll.WEBSITEURL);
+				Process.Start (new ProcessStartInfo (ConstantsDll.WEBSITEURL) { UseShellExecute = true });
 			} catch (Exception ex) {
 				string strError=string.Format("{0} exception caught",ex);
 				Log.WriteErrorLog(" "+strError+" in AUD.001 func");
@@ -124,7 +124,7 @@ namespace MacMBoxExport
 		[Action ("AboutBoxURL2:")]
 		void AboutBoxURL2 (Foundation.NSObject sender) {
 			try {
-				Process.Start (ConstantsDll.SUPPORTURL);
+				Process.Start (new ProcessStartInfo (ConstantsDll.SUPPORTURL) { UseShellExecute = true });
 			}catch (Exception ex) {
 				string strError=string.Format("{0} exception caught",ex);
 				Log.WriteErrorLog(" "+strError+" in AUD.003 func");
@@ -134,7 +134,7 @@ namespace MacMBoxExport
 		[Action ("AboutBoxURL3:")]
 		void AboutBoxURL3 (Foundation.NSObject sender) {
 			try {
-				Process.Start (ConstantsDll.BUYURL);
+				Process.Start (new ProcessStartInfo (ConstantsDll.BUYURL) { UseShellExecute = true });
 			} catch (Exception ex) {
 				string strError=string.Format("{0} exception caught",ex);
 				Log.WriteErrorLog(" "+strError+" in AUD.002 func");

@@ -225,7 +225,7 @@ namespace MacMBoxExport
         {
             try
             {
-                Process.Start(ConstantsDll.HELPURL);
+                Process.Start(new ProcessStartInfo(ConstantsDll.HELPURL) { UseShellExecute = true });
             }
             catch (Exception ex)
             {
@@ -257,7 +257,7 @@ namespace MacMBoxExport
         {
             try
             {
-                Process.Start(ConstantsDll.BUYURL);
+                Process.Start(new ProcessStartInfo(ConstantsDll.BUYURL) { UseShellExecute = true });
             }
             catch (Exception ex)
             {
@@ -271,7 +271,7 @@ namespace MacMBoxExport
         {
             try
             {
-                Process.Start(ConstantsDll.SUPPORTURL);
+                Process.Start(new ProcessStartInfo(ConstantsDll.SUPPORTURL) { UseShellExecute = true });
             }
             catch (Exception ex)
             {
@@ -293,7 +293,7 @@ namespace MacMBoxExport
 
                 // A missing log shows a "Not Found" alert instead of failing silently.
                 if (System.IO.File.Exists(tempFile) == true)
-                    Process.Start(tempFile);
+                    Process.Start(new ProcessStartInfo(tempFile) { UseShellExecute = true });
                 else
                 {
                     var alert = new NSAlert
@@ -325,7 +325,7 @@ namespace MacMBoxExport
                 tempFile = tempFile + "/" + ConstantsDll.PRODUCTROOTDIR + "/" + ConstantsDll.PRODUCTNAMEDIR + "/SavingLog.txt";
 
                 if (System.IO.File.Exists(tempFile) == true)
-                    Process.Start(tempFile);
+                    Process.Start(new ProcessStartInfo(tempFile) { UseShellExecute = true });
                 else
                 {
                     var alert = new NSAlert

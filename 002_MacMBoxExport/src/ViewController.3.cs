@@ -302,11 +302,11 @@ namespace MacMBoxExport
 				{
 					string path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
 					path = path + "/" + ConstantsDll.PRODUCTROOTDIR + "/" + ConstantsDll.PRODUCTNAMEDIR + "/" + ConstantsDll.FourNine;
-					Process.Start(path);
+					Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
 				}
                 // The destination folder is opened whichever button was pressed, and so is the
                 // product folder if "Ok" was chosen.
-                Process.Start (ConstantsDll.strDestFilePath);
+                Process.Start (new ProcessStartInfo (ConstantsDll.strDestFilePath) { UseShellExecute = true });
 			}
 			catch (Exception ex)
 			{
@@ -391,9 +391,9 @@ namespace MacMBoxExport
 				{
 					string path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
 					path = path + "/" + ConstantsDll.PRODUCTROOTDIR + "/" + ConstantsDll.PRODUCTNAMEDIR + "/" + ConstantsDll.FourNine;
-					Process.Start(path);
+					Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
 				}
-				Process.Start (ConstantsDll.strDestFilePath);
+				Process.Start (new ProcessStartInfo (ConstantsDll.strDestFilePath) { UseShellExecute = true });
 				Process.Start ("open",strDestFilePathTab3);
 			}
 			catch (Exception ex)

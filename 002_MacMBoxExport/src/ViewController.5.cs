@@ -752,7 +752,7 @@ namespace MacMBoxExport
 			{
 				// Opens the purchase address through the system. A failure is logged only; the
 				// user is not alerted.
-				System.Diagnostics.Process.Start(ConstantsDll.BUYURL);
+				System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(ConstantsDll.BUYURL) { UseShellExecute = true });
 			}
 			catch (Exception ex)
 			{

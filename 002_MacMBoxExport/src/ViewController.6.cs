@@ -134,7 +134,7 @@ namespace MacMBoxExport
         {
             try
             {
-                System.Diagnostics.Process.Start(ConstantsDll.HELPURL);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(ConstantsDll.HELPURL) { UseShellExecute = true });
             } catch (Exception exp){
                 String strb = String.Format("{0} exception caught", exp);
                 Log.WriteErrorLog(" " + strb + " in VC.HBC.001");
@@ -661,7 +661,7 @@ namespace MacMBoxExport
                 {
                     String stropenfile = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
                     stropenfile = stropenfile + "/" + ConstantsDll.PRODUCTROOTDIR + "/" + ConstantsDll.PRODUCTNAMEDIR + "/" + ConstantsDll.FourNine;
-                    System.Diagnostics.Process.Start(stropenfile);
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(stropenfile) { UseShellExecute = true });
                 }
 
             } catch (Exception exp)
@@ -675,7 +675,7 @@ namespace MacMBoxExport
         {
             try
             {
-                System.Diagnostics.Process.Start(ConstantsDll.SUPPORTURL);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(ConstantsDll.SUPPORTURL) { UseShellExecute = true });
             } catch (Exception exp){
                 String strb = String.Format("{0} exception caught", exp);
                 Log.WriteErrorLog(" " + strb + " in VC.SBC.001");

@@ -106,13 +106,34 @@ namespace AppKit
 
         public virtual void SetFrameSize(CGSize newSize)
         {
+            var old = frame.Size;
             frame = new CGRect(frame.Location, newSize);
+            foreach (var view in subviews)
+                view.Autoresize(newSize.Width - old.Width, newSize.Height - old.Height);
             if (PostsFrameChangedNotifications)
                 NSNotificationCenter.DefaultCenter.PostNotificationName(FrameChangedNotification, this);
         }
 
         public virtual void Layout()
         {
+        }
+
+        // As AppKit's autoresizesSubviews: the superview's change of size is shared among this view's flexible margins and size.
+        void Autoresize(double dw, double dh)
+        {
+            var m = AutoresizingMask;
+            var (dx, w) = Share(m.HasFlag(NSViewResizingMask.MinXMargin), m.HasFlag(NSViewResizingMask.WidthSizable), m.HasFlag(NSViewResizingMask.MaxXMargin), dw);
+            var (dy, h) = Share(m.HasFlag(NSViewResizingMask.MinYMargin), m.HasFlag(NSViewResizingMask.HeightSizable), m.HasFlag(NSViewResizingMask.MaxYMargin), dh);
+            frame = new CGRect(frame.X + dx, frame.Y + dy, frame.Width, frame.Height);
+            if (w != 0 || h != 0)
+                SetFrameSize(new CGSize(frame.Width + w, frame.Height + h));
+        }
+
+        static (double move, double grow) Share(bool low, bool size, bool high, double delta)
+        {
+            var parts = (low ? 1 : 0) + (size ? 1 : 0) + (high ? 1 : 0);
+            var each = parts == 0 ? 0 : delta / parts;
+            return (low ? each : 0, size ? each : 0);
         }
 
         public void LayoutSubtreeIfNeeded()
@@ -442,6 +463,13 @@ namespace AppKit
         }
 
         public NSClipView ContentView { get; } = new NSClipView();
+
+        // The clip view fills the scroll view.
+        public override void SetFrameSize(CGSize newSize)
+        {
+            base.SetFrameSize(newSize);
+            ContentView.SetFrameSize(newSize);
+        }
 
         // The scrolled view sits in the clip view.
         public NSView DocumentView

@@ -14,10 +14,12 @@
 // Lines printed to standard output (one each, flushed; new lines inside texts written as \n):
 //   > COMMAND                                            each command as read
 //   WINDOW OPEN|CLOSE|TITLE <kind> <Controller>: <title>  kind: main, modal, sheet, window
+//   WINDOW SIZE <kind> <Controller>: <title> (<w> x <h>) after resize: the content size the window took
 //   ALERT <Style>: <MessageText> | <InformativeText> [<button>|<button>...] -> <answer>   (RunModal)
 //   SHEET <Style>: <MessageText> | <InformativeText> [<button>|...] -> <answer>           (BeginSheet)
 //   OPENPANEL OK <path>;<path>... | OPENPANEL Cancel
 //   SHOW <NAME>: <text>[ [on|off|mixed]][ (disabled)][ (hidden)]
+//   SHOW <NAME>: <title> (width <w>)                  a table column
 //   SHOW <NAME>: <n> rows   then per row:  ROW <NAME> <i>: <cell> | <cell>...   (outline views: ROW <NAME> <i> L<level>: ...)
 //                           a check box in a cell shows as [x], [ ] or [-], before the cell's texts
 //   WAIT <NAME>: OK <text> | WAIT <NAME>: TIMEOUT <text>
@@ -121,7 +123,11 @@ namespace Xamarin.Mac
                 case "resize":
                     if (window == null)
                         throw new ConsoleError("no window");
-                    window.SetContentSize(new CGSize(double.Parse(args[0], CultureInfo.InvariantCulture), double.Parse(args[1], CultureInfo.InvariantCulture)));
+                    // As a user's drag, the size stops at the window's minimum content size.
+                    window.SetContentSize(new CGSize(Math.Max(double.Parse(args[0], CultureInfo.InvariantCulture), window.ContentMinSize.Width),
+                        Math.Max(double.Parse(args[1], CultureInfo.InvariantCulture), window.ContentMinSize.Height)));
+                    var content = window.ContentRectFor(window.Frame);
+                    Host.Print("WINDOW SIZE " + Host.Describe(window) + " (" + Number(content.Width) + " x " + Number(content.Height) + ")");
                     break;
                 case "quit":
                     NSApplication.SharedApplication.Terminate(null);
@@ -225,10 +231,14 @@ namespace Xamarin.Mac
                     return item.Label + (item.TabView?.Selected == item ? " (selected)" : "");
                 case NSBox box:
                     return box.Title ?? "";
+                case NSTableColumn column:
+                    return column.Title + " (width " + Number(column.Width) + ")";
                 default:
                     return target is NSView ? "" : target?.ToString() ?? "";
             }
         }
+
+        static string Number(double value) => value.ToString(CultureInfo.InvariantCulture);
 
         // A cell view's check boxes first, then its texts.
         static string CellText(NSView view)

@@ -4,7 +4,7 @@
 //   application, customObject, windowController, window, viewController (customClass, storyboardIdentifier, title),
 //   views and controls named as the AppKit class without "NS" (view, button, textField, tabView, tabViewItem,
 //   scrollView, tableView, outlineView, tableColumn, ...), each with id and plain attributes (title, label, identifier,
-//   state, tag, hidden, enabled; type="check"/"radio" for buttons), rect key="frame", and a popUpButtonCell key="cell";
+//   state, tag, hidden, enabled; type="check"/"radio" for buttons), rect key="frame", autoresizingMask, and a popUpButtonCell key="cell";
 //   containers without id (subviews, tabViewItems, tableColumns, prototypeCellViews) are looked through;
 //   connections > outlet (property, destination), action (selector, target), segue (destination, kind, identifier).
 using System;
@@ -109,10 +109,16 @@ namespace Xamarin.Mac
             var frame = element.Elements("rect").FirstOrDefault(r => (string)r.Attribute("key") == "frame");
             if (frame != null && obj is NSView view)
                 view.Frame = new CGRect(Number(frame, "x"), Number(frame, "y"), Number(frame, "width"), Number(frame, "height"));
+            var mask = element.Element("autoresizingMask");
+            if (mask != null && obj is NSView sized)
+                sized.AutoresizingMask = (NSViewResizingMask)MaskNames.Select((n, i) => (string)mask.Attribute(n) == "YES" ? 1 << i : 0).Sum();
             Attach(parent, obj);
             foreach (var child in element.Elements())
                 Build(child, obj, objects, created);
         }
+
+        // autoresizingMask's attributes, in the order of NSViewResizingMask's bits.
+        static readonly string[] MaskNames = { "flexibleMinX", "widthSizable", "flexibleMaxX", "flexibleMinY", "heightSizable", "flexibleMaxY" };
 
         static double Number(XElement e, string name) => double.Parse((string)e.Attribute(name) ?? "0", CultureInfo.InvariantCulture);
 
