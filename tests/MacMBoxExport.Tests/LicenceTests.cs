@@ -1,10 +1,12 @@
 using System;
 using System.IO;
+using System.Linq;
 using MacMBoxExport;
 using Xunit;
 
 namespace MacMBoxExport.Tests
 {
+    [Collection("Engine")]
     public class LicenceTests
     {
         static LicenceTests()
@@ -30,6 +32,50 @@ namespace MacMBoxExport.Tests
             Assert.Equal((int)TExceptionError.NO_ERROR, exporter.ReadLicFromConfigFile(ref type, ref email, ref lic));
             Assert.Equal(ConstantsDll.Three, type);
             Assert.Equal(ConstantsDll.NINE23, ConstantsDll.LabelText);
+        }
+
+        [Fact]
+        public void ActivationAlertsOnBadInputTheHelperRefusesAndTheProgramStaysTrial()
+        {
+            var runner = new ProgramRunner();
+            string output = runner.Run("click ActLic", "click Apply", "type EmailText user@example.com", "click Apply",
+                "type LicText WRONG-KEY", "click Apply",
+                "click Offline activation", "type EmailText", "click Apply", "type EmailText user@example.com", "click Apply",
+                "type _codeView CODE-123", "click Activate", "click OK", "show ActLic");
+
+            Assert.Contains("ALERT Warning: Error | " + ConstantsDll.TwoEight + " [OK]", output);
+            Assert.Contains("ALERT Warning: Error | " + ConstantsDll.TwoNine + " [OK]", output);
+            Assert.Contains("ALERT Warning: Error | Wrong Email id or License key. Please enter the correct details. [OK]", output);
+            Assert.Equal(2, output.Split("ALERT Warning: Error | " + ConstantsDll.TwoEight).Length - 1);
+            Assert.Contains("ALERT Warning: Activation failed | " + ConstantsDll.TENTHREEEIGHT + " [OK]", output);
+            // The offline install reached the helper (no start failure logged), which refused it.
+            Assert.Contains("ALERT Warning: Activation failed | " + ConstantsDll.TENTHREEEIGHTONE + " [OK]", output);
+            Assert.DoesNotContain("RunMsapp", runner.ErrorLog());
+            Assert.Contains("WINDOW CLOSE modal ActivateLicDlg", output);
+            Assert.Matches("SHOW ActLic: [^\n(]*\n", output);
+            Assert.DoesNotContain("WINDOW TITLE", output);
+            Assert.Empty(Directory.GetFiles(runner.Home, "*", SearchOption.AllDirectories).Where(f => !f.StartsWith(runner.Desktop)));
+        }
+
+        [Fact]
+        public void TheHeaderLicenceItemOpensActivationForTheTrialEdition()
+        {
+            string output = new ProgramRunner().Run("click " + ConstantsDll.titles[5], "click OK");
+
+            Assert.Contains("> click " + ConstantsDll.titles[5] + "\nWINDOW OPEN modal ActivateLicDlg", output);
+            Assert.Contains("WINDOW CLOSE modal ActivateLicDlg", output);
+        }
+
+        [Fact]
+        public void LicenceDetailsReachTheHelperAndGiveItsRefusal()
+        {
+            Constants.class1Obj = new MboxExporter();
+            Assert.True(Constants.class1Obj.ActivateLic(ConstantsDll.NORMAL_LIC, "user@example.com", "KEY-123", 0));
+
+            var result = LicenseDetailsService.Fetch();
+
+            Assert.Equal(46, result.ExitCode);
+            Assert.StartsWith("The licence server refused the request.", result.ErrorMessage);
         }
     }
 }

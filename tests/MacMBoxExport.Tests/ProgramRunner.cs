@@ -15,6 +15,11 @@ namespace MacMBoxExport.Tests
 
         public string Desktop => Path.Combine(Home, "Desktop");
 
+        /// <summary>
+        /// A folder put before PATH for the program (one holding a recording opener), or null.
+        /// </summary>
+        public string PathPrefix;
+
         public static string ProgramDll
         {
             get
@@ -39,6 +44,8 @@ namespace MacMBoxExport.Tests
             };
             info.Environment["HOME"] = Home;
             info.Environment.Remove("XDG_CONFIG_HOME");
+            if (PathPrefix != null)
+                info.Environment["PATH"] = PathPrefix + Path.PathSeparator + info.Environment["PATH"];
             using (var process = Process.Start(info))
             {
                 var error = process.StandardError.ReadToEndAsync();
