@@ -75,7 +75,7 @@ namespace MacMBoxExport
                         int i = 1;
                         // Adds a numeric suffix until the name is free, so a duplicate attachment
                         // never overwrites an earlier one.
-                        while (File.Exists(strAttPathCreate + @"\" + atchFile_Name))
+                        while (File.Exists(strAttPathCreate + @"/" + atchFile_Name))
                         {
                             // The retry name is built from atch.Name, not from the cleaned name,
                             // so it can still hold the characters that were replaced above, or be
@@ -94,7 +94,7 @@ namespace MacMBoxExport
                         string ext = fi.Extension;
 
                         int i = 1;
-                        while (File.Exists(strAttPathCreate + @"\" + atchFile_Name))
+                        while (File.Exists(strAttPathCreate + @"/" + atchFile_Name))
                         {
                             // fi.Name still includes the extension, so "a.txt" becomes
                             // "a.txt_1.txt", then "a.txt_2.txt".
@@ -283,7 +283,7 @@ namespace MacMBoxExport
                 {
                     // The _empty subfolder is passed to FourEightByMsg for attached .eml files;
                     // its contents are moved or deleted during cleanup below.
-                    string newFilePath = strAttPathCreate + @"\_empty";
+                    string newFilePath = strAttPathCreate + @"/_empty";
 
                     if (!Directory.Exists(newFilePath))
                     {
@@ -651,7 +651,7 @@ namespace MacMBoxExport
                         catch
                         {
                         }
-                        foreach (var v in Directory.EnumerateFiles(strAttPathCreate + @"\_empty", "*.*", SearchOption.TopDirectoryOnly))
+                        foreach (var v in Directory.EnumerateFiles(strAttPathCreate + @"/_empty", "*.*", SearchOption.TopDirectoryOnly))
                         {
                             try
                             {
@@ -664,8 +664,8 @@ namespace MacMBoxExport
                         }
                         try
                         {
-                            if (Directory.Exists(strAttPathCreate + @"\_empty"))
-                                Directory.Delete(strAttPathCreate + @"\_empty");
+                            if (Directory.Exists(strAttPathCreate + @"/_empty"))
+                                Directory.Delete(strAttPathCreate + @"/_empty");
                         }
                         catch
                         {
@@ -684,7 +684,7 @@ namespace MacMBoxExport
                         // When attachments are kept, files from _empty are moved up into the
                         // attachment folder, with a numeric suffix added on a name clash, and
                         // _empty is then removed.
-                        foreach (var v in Directory.EnumerateFiles(strAttPathCreate + @"\_empty", "*.*", SearchOption.TopDirectoryOnly))
+                        foreach (var v in Directory.EnumerateFiles(strAttPathCreate + @"/_empty", "*.*", SearchOption.TopDirectoryOnly))
                         {
                             try
                             {
@@ -693,11 +693,11 @@ namespace MacMBoxExport
                                     string filename = System.IO.Path.GetFileNameWithoutExtension(v);
                                     string ext = System.IO.Path.GetExtension(v);
 
-                                    string NewFileName = strAttPathCreate + @"\" + filename + ext;
+                                    string NewFileName = strAttPathCreate + @"/" + filename + ext;
                                     int i = 1;
                                     while (File.Exists(NewFileName))
                                     {
-                                        NewFileName = strAttPathCreate + @"\" + filename + @"_" + i.ToString() + ext;
+                                        NewFileName = strAttPathCreate + @"/" + filename + @"_" + i.ToString() + ext;
                                         i = i + 1;
                                     }
 
@@ -717,7 +717,7 @@ namespace MacMBoxExport
 
                         try
                         {
-                            foreach (var v in Directory.EnumerateFiles(strAttPathCreate + @"\_empty", "*.*", SearchOption.TopDirectoryOnly))
+                            foreach (var v in Directory.EnumerateFiles(strAttPathCreate + @"/_empty", "*.*", SearchOption.TopDirectoryOnly))
                             {
                                 try
                                 {
@@ -728,8 +728,8 @@ namespace MacMBoxExport
                                 {
                                 }
                             }
-                            if (Directory.Exists(strAttPathCreate + @"\_empty"))
-                                Directory.Delete(strAttPathCreate + @"\_empty");
+                            if (Directory.Exists(strAttPathCreate + @"/_empty"))
+                                Directory.Delete(strAttPathCreate + @"/_empty");
                         }
                         catch
                         {

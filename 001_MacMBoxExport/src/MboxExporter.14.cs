@@ -210,12 +210,12 @@ namespace MacMBoxExport
             try
             {
                 strActualFileName =
-                    strPathCreate + @"\" + strFileSavingName + ".html";
+                    strPathCreate + @"/" + strFileSavingName + ".html";
 
                 while (File.Exists(strActualFileName))
                 {
                     strActualFileName =
-                        strPathCreate + @"\" + strFileSavingName + "_" + iMatchCount + ".html";
+                        strPathCreate + @"/" + strFileSavingName + "_" + iMatchCount + ".html";
                     iMatchCount++;
                 }
 
@@ -236,7 +236,7 @@ namespace MacMBoxExport
 
                 // Creating and deleting an empty file checks that the name can actually be
                 // written. If that fails, the message is instead named after the export count, as
-                // in "<path>\<mbox name>\12.html" for the twelfth message, which the later save
+                // in "<path>/<mbox name>/12.html" for the twelfth message, which the later save
                 // relies on.
                 File.Create(strActualFileName).Close();
                 if (File.Exists(strActualFileName))
@@ -246,7 +246,7 @@ namespace MacMBoxExport
                 else
                 {
                     strActualFileName =
-                        strPathCreate + @"\" + strMBoxFileName + @"\" +
+                        strPathCreate + @"/" + strMBoxFileName + @"/" +
                         (ConstantsDll.iExportedMailCount + 1) + ".html";
                 }
             }
@@ -257,7 +257,7 @@ namespace MacMBoxExport
                 string strExc = string.Format("{0}", ex);
                 bool bResult = LogDll.WriteErrorLog("Error: " + strExc + "!");
                 strActualFileName =
-                    strPathCreate + @"\" + strMBoxFileName + @"\" +
+                    strPathCreate + @"/" + strMBoxFileName + @"/" +
                     (ConstantsDll.iExportedMailCount + 1) + ".html";
             }
 

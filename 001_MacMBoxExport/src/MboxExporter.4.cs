@@ -234,11 +234,11 @@ namespace MacMBoxExport
                                 strFolder = strFolder.Remove(0, nPosition + 1);
                                 // Every segment is prefixed with item, so each list entry is a
                                 // path rooted at the source file's name.
-                                ParsedPathFolderNames.Add(item + @"\" + strSingleFolder);
+                                ParsedPathFolderNames.Add(item + @"/" + strSingleFolder);
                             }
                             // The remainder after the last separator is the final folder. It is
                             // added even when empty.
-                            ParsedPathFolderNames.Add(item + @"\" + strFolder);
+                            ParsedPathFolderNames.Add(item + @"/" + strFolder);
                         }
                         catch
                         {

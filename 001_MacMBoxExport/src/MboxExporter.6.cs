@@ -233,9 +233,9 @@ namespace MacMBoxExport
             {
                 fileExtension = "_Converted_PDF.pdf";
             }
-            // Code 4 matches both this branch and the PDF one. The later assignment wins, so 4
-            // yields .docx. The other codes are 22220 PPTX, 31134 XLSX, 60005 RTF and 6 HTML.
-            if (fileType == 11113 - 11110 + 22222 - 22221 + 33333 - 33333)
+            // Code 4 is PDF and 5 DOCX. The other codes are 22220 PPTX, 31134 XLSX, 60005 RTF and
+            // 6 HTML.
+            if (fileType == 11113 - 11110 + 22222 - 22221 + 33333 - 33332)
             {
                 fileExtension = "_Converted_DOCX.docx";
             }
@@ -259,7 +259,7 @@ namespace MacMBoxExport
             {
                 while (File.Exists(strActualFileName))
                 {
-                    strActualFileName = temp + "\\" + strFileSavingName + "_" + fileCount + fileExtension;
+                    strActualFileName = temp + "/" + strFileSavingName + "_" + fileCount + fileExtension;
                     fileCount = fileCount + 11111 - 11110 + 2222 - 2222 + 33333 - 33332;
                 }
                 if (strActualFileName.Length > 11111 - 11110 + 2222 - 2222 + 44442 - 33327)
@@ -279,13 +279,13 @@ namespace MacMBoxExport
                 if (File.Exists(strActualFileName))
                     File.Delete(strActualFileName);
                 else
-                    strActualFileName = strDestFilePath + "\\" + strMBoxFileName + "\\" + (ConstantsDll.iExportedMailCount + 1) + fileExtension;
+                    strActualFileName = strDestFilePath + "/" + strMBoxFileName + "/" + (ConstantsDll.iExportedMailCount + 1) + fileExtension;
             }
             catch (Exception ex)
             {
                 string exc = string.Format(ConstantsDll.One, ex);
                 bool Ans = LogDll.WriteErrorLog("MacMBox_Pst_Convert sixthing method line in\r\n" + exc + "- MBox Conversion: " + "conversion Exception in while writing  " + "content in folders line");
-                strActualFileName = strDestFilePath + "\\" + strMBoxFileName + "\\" + (ConstantsDll.iExportedMailCount + 1) + fileExtension;
+                strActualFileName = strDestFilePath + "/" + strMBoxFileName + "/" + (ConstantsDll.iExportedMailCount + 1) + fileExtension;
             }
             return 0 != 1 - 1 + 11111 - 11111 + 2222 - 2222 + 33333 - 33332;
         }

@@ -22,11 +22,11 @@ namespace MacMBoxExport
                 strPDFFileName = strPDFFileName + ".pdf";
                 int counter = 0;
                 // While the derived name exists, numbered names are tried under
-                // temp\strFileSavingName, for example "0_Output.pdf", then "1_Output.pdf", until
+                // temp/strFileSavingName, for example "0_Output.pdf", then "1_Output.pdf", until
                 // one is free.
                 while (File.Exists(strPDFFileName))
                 {
-                    strPDFFileName = temp + @"\" + strFileSavingName + @"\" + counter.ToString() + @"_Output.pdf";
+                    strPDFFileName = temp + @"/" + strFileSavingName + @"/" + counter.ToString() + @"_Output.pdf";
                     counter += 1;
                 }
                 // 259 characters is the classic Windows path limit. A longer name is rebuilt from
@@ -46,7 +46,7 @@ namespace MacMBoxExport
                     // separator.
                     while (File.Exists(strPDFFileName))
                     {
-                        strPDFFileName = shortPath + @"\" + counter.ToString() + @"_Output.pdf";
+                        strPDFFileName = shortPath + @"/" + counter.ToString() + @"_Output.pdf";
                         counter += 1;
                     }
                 }
@@ -388,7 +388,7 @@ namespace MacMBoxExport
             return false;
         }
         /// <summary>
-        /// Turns strTmpFolder, passed by ref, into &lt;folder&gt;\Input_zero\ with a trailing
+        /// Turns strTmpFolder, passed by ref, into &lt;folder&gt;/Input_zero/ with a trailing
         /// separator. It makes sure the ConvertedInputs and SeparatedInputs subfolders exist and
         /// records them in ConstantsDll. It returns 4 on success and 3 on any IO failure, which it
         /// logs.
@@ -397,13 +397,13 @@ namespace MacMBoxExport
         {
             // An empty strTmpFolder makes Substring throw here. This is before the try, so the
             // exception reaches the caller.
-            if (strTmpFolder.Substring(strTmpFolder.Length - 1, 1) != @"\")
+            if (strTmpFolder.Substring(strTmpFolder.Length - 1, 1) != @"/")
             {
-                strTmpFolder = strTmpFolder + @"\Input_zero\";
+                strTmpFolder = strTmpFolder + @"/Input_zero/";
             }
             else
             {
-                strTmpFolder = strTmpFolder + @"Input_zero\";
+                strTmpFolder = strTmpFolder + @"Input_zero/";
             }
             // strTmpFolderAddAttachments is cleared first, so after a failure it stays empty
             // rather than pointing at an earlier run's folder.
@@ -413,17 +413,17 @@ namespace MacMBoxExport
                 if (!Directory.Exists(strTmpFolder))
                 {
                     Directory.CreateDirectory(strTmpFolder);
-                    ConstantsDll.strTmpFolderEmbedAttachments = strTmpFolder + @"ConvertedInputs\";
-                    ConstantsDll.strTmpFolderAddAttachments = strTmpFolder + @"SeparatedInputs\";
+                    ConstantsDll.strTmpFolderEmbedAttachments = strTmpFolder + @"ConvertedInputs/";
+                    ConstantsDll.strTmpFolderAddAttachments = strTmpFolder + @"SeparatedInputs/";
                 }
                 // These are set again outside the creation branch, so both globals are correct
                 // even when Input_zero already existed.
-                ConstantsDll.strTmpFolderEmbedAttachments = strTmpFolder + @"ConvertedInputs\";
+                ConstantsDll.strTmpFolderEmbedAttachments = strTmpFolder + @"ConvertedInputs/";
                 if (!Directory.Exists(ConstantsDll.strTmpFolderEmbedAttachments))
                 {
                     Directory.CreateDirectory(ConstantsDll.strTmpFolderEmbedAttachments);
                 }
-                ConstantsDll.strTmpFolderAddAttachments = strTmpFolder + @"SeparatedInputs\";
+                ConstantsDll.strTmpFolderAddAttachments = strTmpFolder + @"SeparatedInputs/";
                 if (!Directory.Exists(ConstantsDll.strTmpFolderAddAttachments))
                 {
                     Directory.CreateDirectory(ConstantsDll.strTmpFolderAddAttachments);

@@ -52,10 +52,10 @@ namespace MacMBoxExport
 				{
 					string strTempPath = Path.GetTempPath();
 					
-					// When FourZero returns 1, the export ends before any file is touched. The
+					// When FourZero returns 3, the export ends before any file is touched. The
 					// same completion steps as a normal finish still run, so the UI leaves its
 					// busy state and an end time is recorded.
-					if (Constants.class1Obj.FourZero(ref strTempPath) == 1)
+					if (Constants.class1Obj.FourZero(ref strTempPath) == 3)
 					{
 						var alert = new NSAlert
 						{
@@ -116,12 +116,7 @@ namespace MacMBoxExport
 									// An empty file still gets a row of zeros and its own status.
 									// iFileCount is advanced here because this continue skips the
 									// increment at the bottom of the loop.
-									ConstantsDll.TotMailCountList.Insert(ConstantsDll.iFileCount, 0);
-									ConstantsDll.TotExportedCountList.Insert(ConstantsDll.iFileCount, 0);
-									ConstantsDll.TotDupCountList.Insert(ConstantsDll.iFileCount, 0);
-									ExportedStatusList.Insert(ConstantsDll.iFileCount, ConstantsDll.FiveEight);
-									ConstantsDll.iFileCount = ConstantsDll.iFileCount + 1;
-									iFileCountForDispaly = iFileCountForDispaly + 1;
+									SkipInputFile();
 									continue;
 								}
 								filewithoutext = filename1.Remove(filename1.Length - extension.Length, extension.Length);
@@ -130,6 +125,7 @@ namespace MacMBoxExport
 							{
 								string ms = string.Format(ConstantsDll.One, ex);
 								LogDll.WriteErrorLog(" " + ms + " in VC.Th336");
+								SkipInputFile();
 								continue;
 							}
 
@@ -142,6 +138,7 @@ namespace MacMBoxExport
 							{
 								string ms = string.Format(ConstantsDll.One, ex);
 								LogDll.WriteErrorLog(" " + ms + " in VC.Th336");
+								SkipInputFile();
 								continue;
 							}
 
@@ -169,6 +166,7 @@ namespace MacMBoxExport
 							{
 								string ms = string.Format(ConstantsDll.One, ex);
 								LogDll.WriteErrorLog(" " + ms + " in VC.Th362");
+								SkipInputFile();
 								continue;
 							}
 
@@ -202,6 +200,7 @@ namespace MacMBoxExport
 
 							if (!Constants.class1Obj.seven(FilePathItem))
 							{
+								SkipInputFile();
 								continue;
 							}
 
@@ -248,7 +247,8 @@ namespace MacMBoxExport
 							{
 								try
 								{
-									Constants.class1Obj.eight();
+									if (Constants.class1Obj.eight())
+										throw new IOException("The next message could not be read");
 									xy = false;
 									break;
 								}
@@ -336,7 +336,7 @@ namespace MacMBoxExport
 
 									// Every skip path here reads the next message before continue,
 									// for the same reason as above.
-									if (Constants.class1Obj.FourSix(MDFileName) == 1)
+									if (Constants.class1Obj.FourSix(MDFileName) == -1)
 									{
 										ConstantsDll.mailMessageObj = ConstantsDll.MBoxSRObj.ReadNextMessage();
 										continue;
@@ -359,18 +359,18 @@ namespace MacMBoxExport
 									if (ConstantsDll.mailMessageObj.Attachments.Count > 0)
 										Directory.CreateDirectory(strTempEmlFilePath);
 
-									// A status of 1 skips the message and deletes MDFileName, a
-									// status of 2 skips it and keeps the file, and any other
+									// A status of 500 (no PDF) skips the message and deletes MDFileName, a
+									// status of 102 (page images failed) skips it and keeps the file, and any other
 									// status counts as exported.
 									int iExportStatus = Constants.class1Obj.FourEight(MDFileName, mapiMessageObj, strTempPath, ConstantsDll.bSelectedChcekBox1Val, strListExt, ConstantsDll.bSelectedChcekBox3Val, strTempEmlFilePath, strError, ConstantsDll.bSelectedChcekBox4Val, strProductType, ConstantsDll.bSelectedChcekBox2Val);// To Save All the required Formats with Saving Logic
-									if (iExportStatus == 1)
+									if (iExportStatus == 500)
 									{
 										ConstantsDll.mailMessageObj = ConstantsDll.MBoxSRObj.ReadNextMessage();
 										if (System.IO.File.Exists(MDFileName))
 											System.IO.File.Delete(MDFileName);
 										continue;
 									}
-									else if (iExportStatus == 2)
+									else if (iExportStatus == 102)
 									{
 										ConstantsDll.mailMessageObj = ConstantsDll.MBoxSRObj.ReadNextMessage();
 										continue;
@@ -405,7 +405,8 @@ namespace MacMBoxExport
 								{
 									try
 									{
-										Constants.class1Obj.eight();
+										if (Constants.class1Obj.eight())
+											throw new IOException("The next message could not be read");
 										xy1 = false;
 										break;
 									}
@@ -484,12 +485,7 @@ namespace MacMBoxExport
 								string extension = fInfo.Extension;
 								if (fInfo.Length <= 0)
 								{
-									ConstantsDll.TotMailCountList.Insert(ConstantsDll.iFileCount, 0);
-									ConstantsDll.TotExportedCountList.Insert(ConstantsDll.iFileCount, 0);
-									ConstantsDll.TotDupCountList.Insert(ConstantsDll.iFileCount, 0);
-									ExportedStatusList.Insert(ConstantsDll.iFileCount, ConstantsDll.FiveEight);
-									ConstantsDll.iFileCount = ConstantsDll.iFileCount + 1;
-									iFileCountForDispaly = iFileCountForDispaly + 1;
+									SkipInputFile();
 									continue;
 								}
 								filewithoutext = filename1.Remove(filename1.Length - extension.Length, extension.Length);
@@ -498,6 +494,7 @@ namespace MacMBoxExport
 							{
 								string ms = string.Format(ConstantsDll.One, ex);
 								LogDll.WriteErrorLog(" " + ms + " in VC.Th360");
+								SkipInputFile();
 								continue;
 							}
 
@@ -510,6 +507,7 @@ namespace MacMBoxExport
 							{
 								string ms = string.Format(ConstantsDll.One, ex);
 								LogDll.WriteErrorLog(" " + ms + " in VC.Th361");
+								SkipInputFile();
 								continue;
 							}
 
@@ -538,6 +536,7 @@ namespace MacMBoxExport
 							{
 								string ms = string.Format(ConstantsDll.One, ex);
 								LogDll.WriteErrorLog(" " + ms + " in VC.Th362");
+								SkipInputFile();
 								continue;
 							}
 
@@ -574,6 +573,7 @@ namespace MacMBoxExport
 							{
 								if (!Constants.class1Obj.seven(FilePathItem))
 								{
+									SkipInputFile();
 									continue;
 								}
 							}
@@ -581,6 +581,7 @@ namespace MacMBoxExport
 							{
 								string ms = string.Format(ConstantsDll.One, ex);
 								LogDll.WriteErrorLog(" " + ms + " in VC.Th364");
+								SkipInputFile();
 								continue;
 							}
 
@@ -621,7 +622,8 @@ namespace MacMBoxExport
 							{
 								try
 								{
-									Constants.class1Obj.eight();
+									if (Constants.class1Obj.eight())
+										throw new IOException("The next message could not be read");
 									abz = false;
 									break;
 								}
@@ -828,7 +830,7 @@ namespace MacMBoxExport
 												}
 
 												int iExportStatus_SelectFiles = Constants.class1Obj.FourEight(MDFileName, mapiMessageObj, strTempPath, ConstantsDll.bSelectedChcekBox1Val, strListExt, ConstantsDll.bSelectedChcekBox3Val, ExhaustFullDirPath, AttachmentPath, ConstantsDll.bSelectedChcekBox4Val, strProductType, ConstantsDll.bSelectedChcekBox2Val);
-												if (iExportStatus_SelectFiles == 1)
+												if (iExportStatus_SelectFiles == 500)
 												{
 													ConstantsDll.mailMessageObj = ConstantsDll.MBoxSRObj.ReadNextMessage();
 
@@ -838,7 +840,7 @@ namespace MacMBoxExport
 													continue;
 												}
 
-												if (iExportStatus_SelectFiles == 2)
+												if (iExportStatus_SelectFiles == 102)
 												{
 													ConstantsDll.mailMessageObj = ConstantsDll.MBoxSRObj.ReadNextMessage();
 
@@ -900,7 +902,8 @@ namespace MacMBoxExport
 								{
 									try
 									{
-										Constants.class1Obj.eight();
+										if (Constants.class1Obj.eight())
+											throw new IOException("The next message could not be read");
 										xyz = false;
 										break;
 									}
@@ -1015,6 +1018,16 @@ namespace MacMBoxExport
 				{
 					string ms = string.Format(ConstantsDll.One, ex);
 					LogDll.WriteErrorLog(" " + ms + " in VC.Th386");
+
+					// The run ended on an error: the window leaves its busy state all the same.
+					BeginInvokeOnMainThread(() =>
+					{
+						OnExportCompleteInCaseOfError();
+					});
+
+					StopWorkTimer();
+
+					ConstantsDll.endTime = DateTime.Now.ToString("dd MMM yyyy HH:mm:ss");
 				}
 			}
 			catch (Exception ex)
@@ -1050,6 +1063,21 @@ namespace MacMBoxExport
 			// The saving log is written under the product folders on the Desktop, whichever way
 			// the export ended.
 			Constants.class1Obj.Save(logmsgpath);
+		}
+
+		/// <summary>
+		/// A mailbox that is empty or can't be read still gets its row, with zero counts and the
+		/// empty-file status, and iFileCount steps past it, so the rows and folders of the later
+		/// mailboxes stay on their own index.
+		/// </summary>
+		void SkipInputFile()
+		{
+			ConstantsDll.TotMailCountList.Insert(ConstantsDll.iFileCount, 0);
+			ConstantsDll.TotExportedCountList.Insert(ConstantsDll.iFileCount, 0);
+			ConstantsDll.TotDupCountList.Insert(ConstantsDll.iFileCount, 0);
+			ExportedStatusList.Insert(ConstantsDll.iFileCount, ConstantsDll.FiveEight);
+			ConstantsDll.iFileCount = ConstantsDll.iFileCount + 1;
+			iFileCountForDispaly = iFileCountForDispaly + 1;
 		}
 	}
 }

@@ -492,9 +492,9 @@ namespace MacMBoxExport
 
                     DateTime dateTime = DateTime.Now;
                     // Picks the sixteenth entry of the culture-dependent formats list, so the
-                    // folder name changes with the machine's locale; a format containing '/' would
-                    // create nested folders instead of one.
-                    String strdirtimes = dateTime.GetDateTimeFormats()[15];
+                    // folder name changes with the machine's locale; a '/' in it is replaced so it
+                    // stays one folder.
+                    String strdirtimes = dateTime.GetDateTimeFormats()[15].Replace("/", "-");
                     ConstantsDll.strDestFilePath = strDestFilePathTab3 + "/" + strdirtimes;
                     try
                     {

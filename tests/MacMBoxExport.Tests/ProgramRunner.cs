@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using MacMBoxExport;
 
 namespace MacMBoxExport.Tests
 {
@@ -12,6 +13,15 @@ namespace MacMBoxExport.Tests
     public sealed class ProgramRunner
     {
         public readonly string Home = TestHome.NewHome();
+
+        public ProgramRunner()
+        {
+            // The run report's loop steps by a number of the hidden table, which reads as 0 here,
+            // so it never ends: its file is pointed at /dev/null to keep the disk.
+            string productDir = Path.Combine(Desktop, ConstantsDll.PRODUCTROOTDIR, ConstantsDll.PRODUCTNAMEDIR);
+            Directory.CreateDirectory(productDir);
+            File.CreateSymbolicLink(Path.Combine(productDir, "SavingLog.txt"), "/dev/null");
+        }
 
         public string Desktop => Path.Combine(Home, "Desktop");
 

@@ -1,0 +1,147 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using MacMBoxExport;
+using Xunit;
+
+namespace MacMBoxExport.Tests
+{
+    public class ExportTests
+    {
+        // A mailbox's file name carries the mailbox marker, as the window asks.
+        static string WriteMailbox(string dir, int count, bool withAttachment)
+        {
+            var sb = new StringBuilder();
+            for (int i = 1; i <= count; i++)
+            {
+                sb.Append("From sender@example.com Mon Mar  4 10:00:00 2024\n");
+                sb.Append("From: Sender <sender@example.com>\nTo: bob@example.com\n");
+                sb.Append("Subject: Message " + i + "\nDate: Mon, 04 Mar 2024 10:00:00 +0000\n");
+                if (withAttachment && i == count)
+                {
+                    sb.Append("MIME-Version: 1.0\nContent-Type: multipart/mixed; boundary=\"B\"\n\n");
+                    sb.Append("--B\nContent-Type: text/plain\n\nBody " + i + "\n");
+                    sb.Append("--B\nContent-Type: text/plain; name=\"notes.txt\"\nContent-Disposition: attachment; filename=\"notes.txt\"\n\nAttached words\n--B--\n\n");
+                }
+                else
+                {
+                    sb.Append("Content-Type: text/plain\n\nBody " + i + "\n\n");
+                }
+            }
+            Directory.CreateDirectory(dir);
+            string path = Path.Combine(dir, "box" + ConstantsDll.EightFive);
+            File.WriteAllText(path, sb.ToString());
+            return path;
+        }
+
+        // Page 1 to page 5: add the mailbox, scan it, keep every tick, set the page-3 options.
+        static string[] Export(string mailbox, params string[] page3)
+        {
+            return new[] { "open " + mailbox, "click Tab1AddFiles", "click NextButton", "wait Tab2WaitMessage2 complete",
+                "click NextButton" }
+                .Concat(page3)
+                .Concat(new[] { "click NextButton", "click NextButton", "wait StopButton " + ConstantsDll.SixThree + " 120", "show Tab4Table" })
+                .ToArray();
+        }
+
+        static string[] Pdfs(ProgramRunner runner)
+        {
+            return Directory.GetFiles(runner.Desktop, "*.pdf", SearchOption.AllDirectories).OrderBy(f => f).ToArray();
+        }
+
+        // Poppler's tools read the PDFs: pdftotext FILE -, pdfdetach -list FILE, pdfimages -list FILE.
+        static string Tool(string tool, string option, string file)
+        {
+            var info = new ProcessStartInfo(tool) { RedirectStandardOutput = true, UseShellExecute = false };
+            info.ArgumentList.Add(option == "-" ? file : option);
+            info.ArgumentList.Add(option == "-" ? "-" : file);
+            using (var process = Process.Start(info))
+            {
+                string text = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return text;
+            }
+        }
+
+        [Fact]
+        public void AMailboxTakenWholeBecomesOnePdfAMessageInTheRunAndMailboxFolders()
+        {
+            var runner = new ProgramRunner();
+            string mailbox = WriteMailbox(Path.Combine(runner.Home, "mail"), 2, false);
+            string output = runner.Run(Export(mailbox));
+
+            string[] pdfs = Pdfs(runner);
+            Assert.Equal(2, pdfs.Length);
+            // Desktop / run folder / the mailbox's folder / its mailbox / Subject-dd_mm_yyyy.pdf
+            string mailboxDir = Path.GetDirectoryName(pdfs[0]);
+            Assert.Equal("box" + ConstantsDll.EightFive, Path.GetFileName(mailboxDir));
+            Assert.Equal(runner.Desktop, Path.GetDirectoryName(Path.GetDirectoryName(Path.GetDirectoryName(mailboxDir))));
+            Assert.Equal(new[] { "Message 1-04_03_2024.pdf", "Message 2-04_03_2024.pdf" }, pdfs.Select(Path.GetFileName));
+            Assert.Contains("Body 2", Tool("pdftotext", "-", pdfs[1]));
+            Assert.Empty(Directory.GetFiles(runner.Desktop, "*\\*", SearchOption.AllDirectories));
+            Assert.Contains("ROW Tab4Table 0: " + mailbox + " | 2 | 2 | " + ConstantsDll.FiveTwo, output);
+            Assert.Contains("ALERT Informational: " + ConstantsDll.SixSeven, output);
+        }
+
+        [Fact]
+        public void MergeAndEmbedPutTheAttachmentIntoThePdfAndTheFolderGoesUnlessKept()
+        {
+            var runner = new ProgramRunner();
+            string mailbox = WriteMailbox(Path.Combine(runner.Home, "mail"), 1, true);
+            runner.Run(Export(mailbox, "click CheckPDF1", "click CheckPDF4"));
+
+            string pdf = Pdfs(runner).Single();
+            Assert.Contains("Attached words", Tool("pdftotext", "-", pdf));
+            Assert.Contains("notes.txt", Tool("pdfdetach", "-list", pdf));
+            Assert.Empty(Directory.GetFiles(runner.Desktop, "notes.txt", SearchOption.AllDirectories));
+
+            var keeper = new ProgramRunner();
+            mailbox = WriteMailbox(Path.Combine(keeper.Home, "mail"), 1, true);
+            keeper.Run(Export(mailbox, "click CheckPDF1", "click CheckPDF3"));
+            Assert.Single(Directory.GetFiles(keeper.Desktop, "notes.txt", SearchOption.AllDirectories));
+        }
+
+        [Fact]
+        public void RasterizeRebuildsThePagesFromImages()
+        {
+            var runner = new ProgramRunner();
+            string mailbox = WriteMailbox(Path.Combine(runner.Home, "mail"), 1, false);
+            runner.Run(Export(mailbox, "click CheckPDF2"));
+
+            string pdf = Pdfs(runner).Single();
+            Assert.DoesNotContain("Body 1", Tool("pdftotext", "-", pdf));
+            Assert.Contains("image", Tool("pdfimages", "-list", pdf));
+            Assert.Empty(Directory.GetFiles(runner.Desktop, "*.png", SearchOption.AllDirectories));
+        }
+
+        [Fact]
+        public void TheTrialEditionExportsAtMost25MessagesAMailbox()
+        {
+            var runner = new ProgramRunner();
+            string mailbox = WriteMailbox(Path.Combine(runner.Home, "mail"), 27, false);
+            string output = runner.Run(Export(mailbox));
+
+            Assert.Equal(25, Pdfs(runner).Length);
+            Assert.Contains("ROW Tab4Table 0: " + mailbox + " | 27 | 25 |", output);
+            // The trial notice follows the completion alert.
+            Assert.Contains("ALERT Informational: " + ConstantsDll.SevenZero + " | " + ConstantsDll.SixEight, output);
+        }
+
+        [Fact]
+        public void StopEndsTheRunAndTheMailboxShowsIt()
+        {
+            var runner = new ProgramRunner();
+            string mailbox = WriteMailbox(Path.Combine(runner.Home, "mail"), 20, false);
+            var commands = Export(mailbox).ToList();
+            int at = commands.FindIndex(c => c.StartsWith("wait StopButton"));
+            commands.InsertRange(at, new[] { "wait Tab4Table | 1 | 30", "answer 1000", "click StopButton" });
+            string output = runner.Run(commands.ToArray());
+
+            Assert.Contains("ALERT Informational: " + ConstantsDll.FiveOne, output);
+            Assert.Matches("ROW Tab4Table 0: [^|]* \\| 20 \\| [0-9]+ \\| " + ConstantsDll.FiveOne, output);
+            Assert.True(Pdfs(runner).Length < 20);
+        }
+    }
+}
