@@ -794,7 +794,7 @@ namespace MacMBoxExport
 														File.Copy(strTempBaseEmlName, AttachmentPath);
 
 														string key = resultSetFiltered[i];
-														ConstantsDll.mFolder[ConstantsDll.iFileCount][key] += 1;
+														ConstantsDll.mFolder[InputEntryOf(FilePathItem)][key] += 1;
 													}
 													catch
 													{ }//try
@@ -851,7 +851,7 @@ namespace MacMBoxExport
 													// The per-folder tally in mFolder counts only
 													// messages that were actually exported.
 													var keyIn = resultSetFiltered[i];
-													ConstantsDll.mFolder[ConstantsDll.iFileCount][keyIn] += 1;
+													ConstantsDll.mFolder[InputEntryOf(FilePathItem)][keyIn] += 1;
 												}
 
 												if (System.IO.File.Exists(MDFileName))
@@ -1078,6 +1078,16 @@ namespace MacMBoxExport
 			ExportedStatusList.Insert(ConstantsDll.iFileCount, ConstantsDll.FiveEight);
 			ConstantsDll.iFileCount = ConstantsDll.iFileCount + 1;
 			iFileCountForDispaly = iFileCountForDispaly + 1;
+		}
+
+		/// <summary>
+		/// mFolder is filled per page-1 entry: this is the entry a selected mailbox came from,
+		/// the file itself or the added folder (kept with the folder marker) that holds it.
+		/// </summary>
+		int InputEntryOf(string mailbox)
+		{
+			return inputList.FindIndex(entry => entry == mailbox || (entry.EndsWith(ConstantsDll.EightThree)
+				&& mailbox.StartsWith(entry.Substring(0, entry.Length - ConstantsDll.EightThree.Length) + "/")));
 		}
 	}
 }

@@ -145,3 +145,48 @@ namespace MacMBoxExport.Tests
         }
     }
 }
+
+namespace MacMBoxExport.Tests
+{
+    public class ExportRulesTests
+    {
+        static readonly MboxExporter Engine = new MboxExporter();
+
+        [Fact]
+        public void NamingPatternsBuildTheNameFromSubjectFromAndDate()
+        {
+            string eml = "From: ann@example.com\r\nTo: bob@example.com\r\nSubject: Re: a/b?\r\n" +
+                "Date: Tue, 05 Mar 2024 14:05:09 +0000\r\nContent-Type: text/plain\r\n\r\nHi\r\n";
+            var mail = Aspose.Email.MailMessage.Load(new MemoryStream(Encoding.UTF8.GetBytes(eml)));
+            var mapi = Aspose.Email.Mapi.MapiMessage.FromMailMessage(mail, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
+
+            // Characters a file name can't hold are dropped; day and month are two digits.
+            Assert.Equal("Re ab-05_03_2024", Engine.GetSavingName(mapi, mail, 7, 0));
+            Assert.Equal("ann@example.com-Re ab-2024", Engine.GetSavingName(mapi, mail, 7, 1));
+            Assert.Equal("ann@example.com-Re ab-05_03_2024_14.05.09", Engine.GetSavingName(mapi, mail, 7, 6));
+            Assert.Equal("05_03_2024_14", Engine.GetSavingName(mapi, mail, 7, 12));
+            Assert.Equal("7", Engine.GetSavingName(mapi, mail, 7, 15));
+            Assert.Equal("", Engine.GetSavingName(mapi, mail, 7, 16));
+        }
+
+        [Fact]
+        public void TakenNamesGetANumberInTheSameFolder()
+        {
+            string dir = Path.Combine(TestHome.NewHome(), "out");
+            Directory.CreateDirectory(dir);
+            string html = "";
+            Engine.FourFive(dir, ref html, "box", "Msg");
+            Assert.Equal(dir + "/Msg.html", html);
+            File.WriteAllText(html, "");
+            Engine.FourFive(dir, ref html, "box", "Msg");
+            Assert.Equal(dir + "/Msg_0.html", html);
+
+            string pdf = "";
+            Assert.False(Engine.MakeUniquePdfName(ref pdf, dir + "/Msg.htm", dir, "Msg"));
+            Assert.Equal(dir + "/Msg.pdf", pdf);
+            File.WriteAllText(pdf, "");
+            Assert.False(Engine.MakeUniquePdfName(ref pdf, dir + "/Msg.htm", dir, "Msg"));
+            Assert.Equal(dir + "/Msg/0_Output.pdf", pdf);
+        }
+    }
+}

@@ -54,7 +54,7 @@ namespace MacMBoxExport.Tests
             Assert.Contains("WINDOW CLOSE modal ActivateLicDlg", output);
             Assert.Matches("SHOW ActLic: [^\n(]*\n", output);
             Assert.DoesNotContain("WINDOW TITLE", output);
-            Assert.Empty(Directory.GetFiles(runner.Home, "*", SearchOption.AllDirectories).Where(f => !f.StartsWith(runner.Desktop)));
+            Assert.All(Directory.GetFiles(runner.Home, "*", SearchOption.AllDirectories), f => Assert.StartsWith(runner.Desktop, f));
         }
 
         [Fact]
