@@ -104,6 +104,42 @@ namespace MacMBoxExport.Tests
         }
 
         [Fact]
+        public void MergeTurnsEveryKindOfAttachmentIntoPages()
+        {
+            var runner = new ProgramRunner();
+            string png = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4z8AAAAMBAQDJ/pLvAAAAAElFTkSuQmCC";
+            var docx = new MemoryStream();
+            using (var zip = new System.IO.Compression.ZipArchive(docx, System.IO.Compression.ZipArchiveMode.Create, true))
+            using (var writer = new StreamWriter(zip.CreateEntry("word/document.xml").Open()))
+                writer.Write("<w:document xmlns:w=\"http://schemas.openxmlformats.org/wordprocessingml/2006/main\"><w:body><w:p><w:r><w:t>Word words</w:t></w:r></w:p></w:body></w:document>");
+            string Part(string type, string name, string body) =>
+                "--B\nContent-Type: " + type + "\nContent-Disposition: attachment; filename=\"" + name + "\"\n" + body + "\n";
+            string mbox = "From a@example.com Mon Mar  4 10:00:00 2024\nFrom: a@example.com\nTo: b@example.com\n" +
+                "Subject: =?utf-8?B?" + Convert.ToBase64String(Encoding.UTF8.GetBytes("Grüße")) + "?=\nDate: Mon, 04 Mar 2024 10:00:00 +0000\n" +
+                "MIME-Version: 1.0\nContent-Type: multipart/mixed; boundary=\"B\"\n\n" +
+                "--B\nContent-Type: multipart/related; boundary=\"R\"\n\n" +
+                "--R\nContent-Type: text/html\n\n<p>Html body</p><img src=\"cid:dot@x\">\n" +
+                "--R\nContent-Type: image/png\nContent-ID: <dot@x>\nContent-Transfer-Encoding: base64\n\n" + png + "\n--R--\n" +
+                Part("application/vnd.openxmlformats-officedocument.wordprocessingml.document", "a.docx", "Content-Transfer-Encoding: base64\n\n" + Convert.ToBase64String(docx.ToArray())) +
+                Part("text/html", "b.html", "\n<p>Html words</p>") +
+                Part("image/png", "c.png", "Content-Transfer-Encoding: base64\n\n" + png) +
+                Part("message/rfc822", "d.eml", "\nFrom: c@example.com\nSubject: Inner\nContent-Type: text/plain\n\nInner words") +
+                "--B--\n";
+            Directory.CreateDirectory(Path.Combine(runner.Home, "mail"));
+            string mailbox = Path.Combine(runner.Home, "mail", "box" + ConstantsDll.EightFive);
+            File.WriteAllText(mailbox, mbox);
+            runner.Run(Export(mailbox, "click CheckPDF1"));
+
+            string pdf = Pdfs(runner).Single();
+            Assert.StartsWith("Grüße-04_03_2024", Path.GetFileName(pdf));
+            string text = Tool("pdftotext", "-", pdf);
+            foreach (string words in new[] { "Html body", "Word words", "Html words", "Inner words" })
+                Assert.Contains(words, text);
+            // The inline image and the attached one, each on its page.
+            Assert.True(Tool("pdfimages", "-list", pdf).Split('\n').Count(l => l.Contains(" image ")) >= 2);
+        }
+
+        [Fact]
         public void RasterizeRebuildsThePagesFromImages()
         {
             var runner = new ProgramRunner();
