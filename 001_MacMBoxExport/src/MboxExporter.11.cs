@@ -122,7 +122,10 @@ namespace MacMBoxExport
                     // part.
                     for (var i = 1; i < sections.Length; i += 2)
                     {
-                        var chunk = sections[i].TrimStart('\r', '\n');
+                        // The part starts at the boundary line before the marker, so its header
+                        // lines on both sides of the marker are read, the marker put back.
+                        var partStart = sections[i - 1].LastIndexOf("\n--", StringComparison.Ordinal);
+                        var chunk = (sections[i - 1].Substring(partStart + 1) + "Content-Id: <" + cid + sections[i]).TrimStart('\r', '\n');
                         // A chunk that opens straight onto another Content-Id marker has no
                         // headers of its own, so it is skipped.
                         if (chunk.Length == 0 || chunk.StartsWith("Content-Id: <")) continue;
@@ -143,9 +146,7 @@ namespace MacMBoxExport
                             bodyStart = lfHeaderEnd + 2;
                         }
                         else continue;
-                        // The split removed "Content-Id: <cid" from the front, so the headers read
-                        // here are the lines after it. A Content-Id header is found only if
-                        // another one follows in the same block.
+                        // The headers read here are the part's own, its Content-Id among them.
                         var headers = MimeUnfoldHeaders(
                             chunk.Substring(0, headerLen));
                         var normalizedCid = MimeHeaderValue(headers, "Content-Id");

@@ -228,10 +228,10 @@ namespace MacMBoxExport
             {
                 // Tries "<name>.pst" first, then "<name>1.pst", "<name>2.pst" and so on, until the
                 // path is not taken, so an existing file is never overwritten.
-                strDestFile = strDestFilePath + "\\" + strDateTime + ".pst";
+                strDestFile = strDestFilePath + "/" + strDateTime + ".pst";
                 while (System.IO.File.Exists(strDestFile) == true)
                 {
-                    strDestFile = strDestFilePath + "\\" + strDateTime + iCount + ".pst";
+                    strDestFile = strDestFilePath + "/" + strDateTime + iCount + ".pst";
                     iCount = iCount + 1;
                 }
             }

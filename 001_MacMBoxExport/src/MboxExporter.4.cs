@@ -22,14 +22,14 @@ namespace MacMBoxExport
                 {
                     int count1 = 1;
 
-                    strDestFile = strDestFilePath + @"\Outlook" + count1 + ".pst";
+                    strDestFile = strDestFilePath + @"/Outlook" + count1 + ".pst";
 
                     // The first pass re-checks Outlook1 before the counter moves on, so the first
                     // free number still wins. If Outlook1 and Outlook2 exist, the result is
                     // Outlook3.
                     while (File.Exists(strDestFile))
                     {
-                        strDestFile = strDestFilePath + @"\Outlook" + count1 + ".pst";
+                        strDestFile = strDestFilePath + @"/Outlook" + count1 + ".pst";
                         count1 += 1;
                     }
                 }
@@ -125,7 +125,7 @@ namespace MacMBoxExport
                         // In split mode the first candidate name comes from tmp under
                         // strPathCreate. Later candidates use strRootFolder and
                         // strFileNameWithoutExt under strDestFilePath.
-                        strDestFile = strPathCreate + @"\" + tmp + ".pst";
+                        strDestFile = strPathCreate + @"/" + tmp + ".pst";
                     }
                     catch (Exception exx)
                     {
@@ -138,7 +138,7 @@ namespace MacMBoxExport
                     while (File.Exists(strDestFile))
                     {
                         // The first collision gives "-1", the next "-2", and so on.
-                        strDestFile = strDestFilePath + @"\" + strRootFolder + @"\" + strFileNameWithoutExt + "-" + count1 + ".pst";
+                        strDestFile = strDestFilePath + @"/" + strRootFolder + @"/" + strFileNameWithoutExt + "-" + count1 + ".pst";
                         count1 += 1;
                     }
                 }

@@ -123,7 +123,7 @@ namespace MacMBoxExport
                         fileName = fileName.Replace("|", "_");
                         fileName = fileName.Replace(":", "_");
 
-                        string strPathAttachement1 = strPathAttachement + "\\" + fileName;
+                        string strPathAttachement1 = strPathAttachement + "/" + fileName;
                         attachment1.Save(strPathAttachement1);
                     }
 

@@ -116,11 +116,9 @@ namespace MacMBoxExport
                 {
                     MailBackUpPath = ConstantsDll.PRODUCTROOTDIR;
                 }
-                // Forward slashes anywhere in the built path become underscores, so a destination
-                // of "Inbox/Sent" gives a single folder "Inbox_Sent".
-                MessPath = PATHS + @"\" + MailBackUpPath + @"\" + ConstantsDll.PRODUCTNAMEDIR + @"\" + IMAPDestPath;
-                // Set Local Path 
-                MessPath = MessPath.Replace(@"/", @"_");
+                // Forward slashes in the destination become underscores, so a destination of
+                // "Inbox/Sent" gives a single folder "Inbox_Sent".
+                MessPath = PATHS + @"/" + MailBackUpPath + @"/" + ConstantsDll.PRODUCTNAMEDIR + @"/" + IMAPDestPath.Replace(@"/", @"_");
                 if (!Directory.Exists(MessPath))
                     Directory.CreateDirectory(MessPath);
 
@@ -133,7 +131,7 @@ namespace MacMBoxExport
                 strFileName = strFileName.Replace(@"\", @"_");
                 strFileName = strFileName.Replace(@"/", @"_");
 
-                string strFile = MessPath + @"\" + strFileName + ".eml";
+                string strFile = MessPath + @"/" + strFileName + ".eml";
                 Int64 intCount = 1;
 
                 // Check File Exists or Not
@@ -142,7 +140,7 @@ namespace MacMBoxExport
                 {
                     // The first clash gives "Subject_1.eml", the next "Subject_2.eml", until a
                     // free name is found.
-                    strFile = MessPath + @"\" + strFileName + "_" + intCount.ToString() + ".eml";
+                    strFile = MessPath + @"/" + strFileName + "_" + intCount.ToString() + ".eml";
                     intCount = intCount + 1;
                 }
         
@@ -180,9 +178,7 @@ namespace MacMBoxExport
                 {
                     MailBackUpPath = ConstantsDll.PRODUCTROOTDIR;
                 }         
-                MessPath = PATHS + @"\" + MailBackUpPath + @"\" + ConstantsDll.PRODUCTNAMEDIR + @"\" + IMAPDestPath;               
-                // Set Local Path 
-                MessPath = MessPath.Replace(@"/", @"_");
+                MessPath = PATHS + @"/" + MailBackUpPath + @"/" + ConstantsDll.PRODUCTNAMEDIR + @"/" + IMAPDestPath.Replace(@"/", @"_");               
                 if (!Directory.Exists(MessPath))
                 { DirectoryInfo objDirInfo = Directory.CreateDirectory(MessPath); }
   
@@ -194,14 +190,14 @@ namespace MacMBoxExport
                 strFileName = strFileName.Replace(@"\", @"_");
                 strFileName = strFileName.Replace(@"/", @"_");
 
-                string strFile = MessPath + @"\" + strFileName + ".eml";
+                string strFile = MessPath + @"/" + strFileName + ".eml";
                 Int64 intCount = 1;
                 
                 // Check File Exists or Not
                 // if File Exists then Increment 1 and Pasting 
                 while (System.IO.File.Exists(strFile))
                 {
-                    strFile = MessPath + @"\" + strFileName + "_" + intCount.ToString() + ".eml";
+                    strFile = MessPath + @"/" + strFileName + "_" + intCount.ToString() + ".eml";
                     intCount = intCount + 1;
                 }
                objMMessages.Save(strFile, SaveOptions.DefaultEml);                

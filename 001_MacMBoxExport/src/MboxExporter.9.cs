@@ -89,14 +89,14 @@ namespace MacMBoxExport
                         }
                         catch (Exception convertEx)
                         {
-                            // The log text begins with the fixed tag, so any check on the text's
-                            // starting position tests that tag, not the exception's own message.
+                            // Only an abnormal exit of the tool, told at the start of the
+                            // exception's own message, goes on to the fallbacks below.
                             string convertMessage = string.Format("" + @"[threefour]genExportpdf_method-3 
 {0}
 ", convertEx);
                             bool convertLogged = LogDll.WriteErrorLog("" + convertMessage + @"[hierPDFPath()]PDFconvert_fileSize
 " );
-                            if (convertMessage.IndexOf("Process exited abnormally, ExitCode=") != 0)
+                            if (convertEx.Message.IndexOf("Process exited abnormally, ExitCode=") != 0)
                             {
                                 return false;
                             }
@@ -149,7 +149,7 @@ namespace MacMBoxExport
                                     Aspose.Words.Document fallbackDocument = new Aspose.Words.Document(fallbackStream, fallbackOptions);
                                     if (type == 1)
                                     {
-                                        Aspose.Words.Saving.SaveOutputParameters fallbackResult = fallbackDocument.Save(strPDFFileName, Aspose.Words.SaveFormat.Rtf);
+                                        Aspose.Words.Saving.SaveOutputParameters fallbackResult = fallbackDocument.Save(strPDFFileName, Aspose.Words.SaveFormat.Pdf);
                                     }
                                     return true;
                                 }
@@ -369,6 +369,7 @@ namespace MacMBoxExport
                 }
                 converter.PdfToolPath = "resources/WkHtmlToPdf";
                 converter.GeneratePdfFromFile(strActualFileName, null, strPDFFileName);
+                return true;
             }
             catch (Exception ex)
             {
