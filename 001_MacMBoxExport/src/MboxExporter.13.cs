@@ -228,7 +228,7 @@ namespace MacMBoxExport
                         }
                         try
                         {
-                            string strAttachmentContent = curAtt.Content.ToString();
+                            string strAttachmentContent = Convert.ToBase64String(curAtt.Content);
 
                             if (strAttachmentContent != string.Empty)
                             {

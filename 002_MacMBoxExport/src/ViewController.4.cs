@@ -304,7 +304,7 @@ namespace MacMBoxExport
 										// A duplicate is only counted. The reader must advance
 										// before continue, or the same message would be tested
 										// again without end.
-										if (Constants.class1Obj.FourFour(ref mapiMessageObj, ref strMD5EMLS) == 1)
+										if (Constants.class1Obj.FourFour(ref mapiMessageObj, ref strMD5EMLS) == 3)
 										{
 											dupCount = dupCount + 1;
 											ConstantsDll.TotDupCountList[ConstantsDll.iFileCount] = dupCount;
@@ -313,7 +313,7 @@ namespace MacMBoxExport
 												break;
 											continue;
 										}
-										else if (Constants.class1Obj.FourFourOne(ref mapiMessageObj, ConstantsDll.nsDate1, ConstantsDll.nsDate2) == 1)
+										else if (Constants.class1Obj.FourFourOne(ref mapiMessageObj, ConstantsDll.nsDate1, ConstantsDll.nsDate2) == 3)
 										{
 											ConstantsDll.mailMessageObj = ConstantsDll.MBoxSRObj.ReadNextMessage();
 											if (ConstantsDll.StopFlag)
@@ -664,7 +664,7 @@ namespace MacMBoxExport
 							{
 								try
 								{
-									if (Constants.class1Obj.FourFour(ref mapiMessageObjParam, ref strMD5EMLS) == 1)
+									if (Constants.class1Obj.FourFour(ref mapiMessageObjParam, ref strMD5EMLS) == 3)
 									{
 										dupCount = dupCount + 1;
 										ConstantsDll.TotDupCountList[ConstantsDll.iFileCount] = dupCount;
@@ -682,7 +682,7 @@ namespace MacMBoxExport
 
 								try
 								{
-									if (Constants.class1Obj.FourFourOne(ref mapiMessageObjParam, ConstantsDll.nsDate1, ConstantsDll.nsDate2) == 1)
+									if (Constants.class1Obj.FourFourOne(ref mapiMessageObjParam, ConstantsDll.nsDate1, ConstantsDll.nsDate2) == 3)
 									{
 										ConstantsDll.mailMessageObj = ConstantsDll.MBoxSRObj.ReadNextMessage();
 										if (ConstantsDll.StopFlag)

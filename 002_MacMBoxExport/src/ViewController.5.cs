@@ -805,15 +805,15 @@ namespace MacMBoxExport
 
 		partial void DateTypeClick(NSObject sender)
 		{
-			// A sender tagged 1 selects date type 1. Any other tag, including the default 0,
-			// selects type 2.
+			// A sender tagged 1 selects date type 0 (received). Any other tag, including the
+			// default 0, selects type 1 (sent), the values the engine reads.
 			if ((sender as NSButton).Tag == 1)
 			{
-				ConstantsDll.iDateType = 1;
+				ConstantsDll.iDateType = 0;
 			}
 			else
 			{
-				ConstantsDll.iDateType = 2;
+				ConstantsDll.iDateType = 1;
 			}
 		}
 

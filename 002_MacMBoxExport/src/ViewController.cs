@@ -443,7 +443,7 @@ namespace MacMBoxExport
 				{
 					DateTypeR.State = NSCellStateValue.On;
 					DateTypeA.State = NSCellStateValue.Off;
-					ConstantsDll.iDateType = 1;
+					ConstantsDll.iDateType = 0;
 				}
 				catch (Exception ex)
 				{

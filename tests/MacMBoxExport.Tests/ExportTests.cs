@@ -37,7 +37,7 @@ namespace MacMBoxExport.Tests
         }
 
         // Page 1 to page 5: add the mailbox, scan it, keep every tick, set the page-3 options.
-        static string[] Export(string mailbox, params string[] page3)
+        internal static string[] Export(string mailbox, params string[] page3)
         {
             return new[] { "open " + mailbox, "click Tab1AddFiles", "click NextButton", "wait Tab2WaitMessage2 complete",
                 "click NextButton" }
@@ -46,7 +46,7 @@ namespace MacMBoxExport.Tests
                 .ToArray();
         }
 
-        static string[] Pdfs(ProgramRunner runner)
+        internal static string[] Pdfs(ProgramRunner runner)
         {
             return Directory.GetFiles(runner.Desktop, "*.pdf", SearchOption.AllDirectories).OrderBy(f => f).ToArray();
         }
