@@ -212,7 +212,9 @@ namespace MacMBoxExport
                 strActualFileName =
                     strPathCreate + @"/" + strFileSavingName + ".html";
 
-                while (File.Exists(strActualFileName))
+                // The page is removed once its PDF (the same name with ".pdf") is made, so the
+                // PDF of an earlier message with the same name counts as a clash too.
+                while (File.Exists(strActualFileName) || File.Exists(Path.ChangeExtension(strActualFileName, ".pdf")))
                 {
                     strActualFileName =
                         strPathCreate + @"/" + strFileSavingName + "_" + iMatchCount + ".html";

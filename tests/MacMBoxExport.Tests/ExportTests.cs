@@ -213,14 +213,12 @@ namespace MacMBoxExport.Tests
             string html = "";
             Engine.FourFive(dir, ref html, "box", "Msg");
             Assert.Equal(dir + "/Msg.html", html);
-            File.WriteAllText(html, "");
+            // An earlier message's PDF of that name is taken too (its page is gone by then).
+            File.WriteAllText(dir + "/Msg.pdf", "");
             Engine.FourFive(dir, ref html, "box", "Msg");
             Assert.Equal(dir + "/Msg_0.html", html);
 
             string pdf = "";
-            Assert.False(Engine.MakeUniquePdfName(ref pdf, dir + "/Msg.htm", dir, "Msg"));
-            Assert.Equal(dir + "/Msg.pdf", pdf);
-            File.WriteAllText(pdf, "");
             Assert.False(Engine.MakeUniquePdfName(ref pdf, dir + "/Msg.htm", dir, "Msg"));
             Assert.Equal(dir + "/Msg/0_Output.pdf", pdf);
         }
