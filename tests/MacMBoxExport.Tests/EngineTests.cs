@@ -63,7 +63,7 @@ namespace MacMBoxExport.Tests
             return MailMessage.Load(new MemoryStream(Encoding.UTF8.GetBytes(eml)));
         }
 
-        static string Run(string tool, params string[] args)
+        internal static string Run(string tool, params string[] args)
         {
             var psi = new ProcessStartInfo(tool) { RedirectStandardOutput = true, UseShellExecute = false };
             foreach (string arg in args)

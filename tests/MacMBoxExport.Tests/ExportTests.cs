@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -51,20 +50,6 @@ namespace MacMBoxExport.Tests
             return Directory.GetFiles(runner.Desktop, "*.pdf", SearchOption.AllDirectories).OrderBy(f => f).ToArray();
         }
 
-        // Poppler's tools read the PDFs: pdftotext FILE -, pdfdetach -list FILE, pdfimages -list FILE.
-        static string Tool(string tool, string option, string file)
-        {
-            var info = new ProcessStartInfo(tool) { RedirectStandardOutput = true, UseShellExecute = false };
-            info.ArgumentList.Add(option == "-" ? file : option);
-            info.ArgumentList.Add(option == "-" ? "-" : file);
-            using (var process = Process.Start(info))
-            {
-                string text = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-                return text;
-            }
-        }
-
         [Fact]
         public void AMailboxTakenWholeBecomesOnePdfAMessageInTheRunAndMailboxFolders()
         {
@@ -79,7 +64,7 @@ namespace MacMBoxExport.Tests
             Assert.Equal("box" + ConstantsDll.EightFive, Path.GetFileName(mailboxDir));
             Assert.Equal(runner.Desktop, Path.GetDirectoryName(Path.GetDirectoryName(Path.GetDirectoryName(mailboxDir))));
             Assert.Equal(new[] { "Message 1-04_03_2024.pdf", "Message 2-04_03_2024.pdf" }, pdfs.Select(Path.GetFileName));
-            Assert.Contains("Body 2", Tool("pdftotext", "-", pdfs[1]));
+            Assert.Contains("Body 2", EngineTests.Run("pdftotext", pdfs[1], "-"));
             Assert.Empty(Directory.GetFiles(runner.Desktop, "*\\*", SearchOption.AllDirectories));
             Assert.Contains("ROW Tab4Table 0: " + mailbox + " | 2 | 2 | " + ConstantsDll.FiveTwo, output);
             Assert.Contains("ALERT Informational: " + ConstantsDll.SixSeven, output);
@@ -93,8 +78,8 @@ namespace MacMBoxExport.Tests
             runner.Run(Export(mailbox, "click CheckPDF1", "click CheckPDF4"));
 
             string pdf = Pdfs(runner).Single();
-            Assert.Contains("Attached words", Tool("pdftotext", "-", pdf));
-            Assert.Contains("notes.txt", Tool("pdfdetach", "-list", pdf));
+            Assert.Contains("Attached words", EngineTests.Run("pdftotext", pdf, "-"));
+            Assert.Contains("notes.txt", EngineTests.Run("pdfdetach", "-list", pdf));
             Assert.Empty(Directory.GetFiles(runner.Desktop, "notes.txt", SearchOption.AllDirectories));
 
             var keeper = new ProgramRunner();
@@ -132,11 +117,11 @@ namespace MacMBoxExport.Tests
 
             string pdf = Pdfs(runner).Single();
             Assert.StartsWith("Grüße-04_03_2024", Path.GetFileName(pdf));
-            string text = Tool("pdftotext", "-", pdf);
+            string text = EngineTests.Run("pdftotext", pdf, "-");
             foreach (string words in new[] { "Html body", "Word words", "Html words", "Inner words" })
                 Assert.Contains(words, text);
             // The inline image and the attached one, each on its page.
-            Assert.True(Tool("pdfimages", "-list", pdf).Split('\n').Count(l => l.Contains(" image ")) >= 2);
+            Assert.True(EngineTests.Run("pdfimages", "-list", pdf).Split('\n').Count(l => l.Contains(" image ")) >= 2);
         }
 
         [Fact]
@@ -147,8 +132,8 @@ namespace MacMBoxExport.Tests
             runner.Run(Export(mailbox, "click CheckPDF2"));
 
             string pdf = Pdfs(runner).Single();
-            Assert.DoesNotContain("Body 1", Tool("pdftotext", "-", pdf));
-            Assert.Contains("image", Tool("pdfimages", "-list", pdf));
+            Assert.DoesNotContain("Body 1", EngineTests.Run("pdftotext", pdf, "-"));
+            Assert.Contains("image", EngineTests.Run("pdfimages", "-list", pdf));
             Assert.Empty(Directory.GetFiles(runner.Desktop, "*.png", SearchOption.AllDirectories));
         }
 
