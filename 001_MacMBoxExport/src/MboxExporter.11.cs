@@ -115,7 +115,7 @@ namespace MacMBoxExport
                 if (cidIds.Count == 0) return result;
                 foreach (var cid in cidIds)
                 {
-                    var sections = raw.Split(new[] { "Content-Id: <" + cid }, StringSplitOptions.None);
+                    var sections = System.Text.RegularExpressions.Regex.Split(raw, System.Text.RegularExpressions.Regex.Escape("Content-Id: <" + cid), System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                     // Split on the cid marker leaves the text after each occurrence at odd
                     // indexes. The step of 2 skips even sections, so only the first, third and
                     // later odd occurrences are read, and a repeated marker yields only its first

@@ -46,8 +46,8 @@ namespace MacMBoxExport
                     {
                         iValidDate++;
                         // Punctuation is turned into spaces before the case-insensitive substring
-                        // test, so "Re: (Draft)" is searched as "Re:  Draft ". A filter text that
-                        // itself contains one of these characters can then never match.
+                        // test, so "Re: (Draft)" is searched as "Re:  Draft ". The filter text
+                        // gets the same replacements, so it may hold these characters too.
                         if (strSubMsg.Length > 0)
                         {
                             strSubMsg = strSubMsg.Replace("!", " ");
@@ -66,6 +66,7 @@ namespace MacMBoxExport
                         // An empty filter text never counts as a match, so enabling a filter with
                         // nothing typed rejects every message.
                         string strSubCtrl = ConstantsDll.strSubCtrl;
+                        foreach (char c in "!@#$%?&()-_") strSubCtrl = strSubCtrl.Replace(c, ' ');
                         if (strSubMsg.Length > 0)
                         {
                             if (strSubCtrl.Length > 0)
@@ -105,6 +106,7 @@ namespace MacMBoxExport
                         }
 
                         string strFromCtrl = ConstantsDll.strFromCtrl;
+                        foreach (char c in "!@#$%?&()-_") strFromCtrl = strFromCtrl.Replace(c, ' ');
                         if (strFromMsg.Length > 0 && strFromCtrl.Length > 0)
                         {
                             if (strFromMsg.ToLower().IndexOf(strFromCtrl.ToLower(), 0) != -1)
@@ -139,6 +141,7 @@ namespace MacMBoxExport
                         }
 
                         string strToCtrl = ConstantsDll.strToCtrl;
+                        foreach (char c in "!@#$%?&()-_") strToCtrl = strToCtrl.Replace(c, ' ');
                         if (strToMsg.Length > 0)
                         {
                             if (strToCtrl.Length > 0)

@@ -178,7 +178,7 @@ namespace MacMBoxExport
             {
                 while (File.Exists(strActualFileName))
                 {
-                    strActualFileName = strPathCreate + "\\" + strFileSavingName + "_" + fileCount + fileExtension;
+                    strActualFileName = strPathCreate + "/" + strFileSavingName + "_" + fileCount + fileExtension;
                     fileCount = fileCount + 11111 - 11110 + 2222 - 2222 + 33333 - 33332;
                 }
                 // The length threshold is 11116 characters.
@@ -205,7 +205,7 @@ namespace MacMBoxExport
                 if (File.Exists(strActualFileName))
                     File.Delete(strActualFileName);
                 else
-                    strActualFileName = strDestFilePath + "\\" + strMBoxFileName + "\\" + (ConstantsDll.iExportedMailCount + 1) + fileExtension;
+                    strActualFileName = strDestFilePath + "/" + strMBoxFileName + "/" + (ConstantsDll.iExportedMailCount + 1) + fileExtension;
             }
             catch (Exception ex)
             {
@@ -213,7 +213,7 @@ namespace MacMBoxExport
                 bool Ans = LogDll.WriteErrorLog("MacMBox_Pst_Convert sixthing method line in\r\n" + exc + "- MBox Conversion: " + "conversion Exception in writing content " + "in folders line");
                 // The fallback name is built from strDestFilePath, strMBoxFileName and
                 // iExportedMailCount + 1, with the chosen extension.
-                strActualFileName = strDestFilePath + "\\" + strMBoxFileName + "\\" + (ConstantsDll.iExportedMailCount + 1) + fileExtension;
+                strActualFileName = strDestFilePath + "/" + strMBoxFileName + "/" + (ConstantsDll.iExportedMailCount + 1) + fileExtension;
             }
 
             // This always returns true, so the result never signals failure.

@@ -286,7 +286,7 @@ namespace MacMBoxExport
                     int counter = 0;
                     while (File.Exists(strPDFFileName))
                     {
-                        strPDFFileName = shortPath + @"\" + counter.ToString() + @"_Output.docx";
+                        strPDFFileName = shortPath + @"/" + counter.ToString() + @"_Output.docx";
                         counter += 1;
                     }
                 }
@@ -325,7 +325,7 @@ namespace MacMBoxExport
                     int counter = 0;
                     while (File.Exists(strPDFFileName))
                     {
-                        strPDFFileName = shortPath + @"\" + counter.ToString() + @"_Output.pptx";
+                        strPDFFileName = shortPath + @"/" + counter.ToString() + @"_Output.pptx";
                         counter += 1;
                     }
                 }

@@ -47,14 +47,14 @@ namespace MacMBoxExport.Tests
             return file;
         }
 
-        // An HTML message with an inline image (its Content-Id after its other headers) and an attachment.
+        // An HTML message with an inline image (its Content-ID after its other headers) and an attachment.
         static string Related()
         {
             return "From: Ann <ann@example.com>\nTo: bob@example.com\nSubject: Report\nDate: Fri, 5 Jan 2024 10:00:00 +0000\n"
                 + "MIME-Version: 1.0\nContent-Type: multipart/mixed; boundary=\"m\"\n\n"
                 + "--m\nContent-Type: multipart/related; boundary=\"r\"\n\n"
                 + "--r\nContent-Type: text/html; charset=utf-8\n\n<p>Hello body</p><img src=\"cid:img1@x\">\n"
-                + "--r\nContent-Type: image/png\nContent-Transfer-Encoding: base64\nContent-Id: <img1@x>\n\n" + Png + "\n--r--\n"
+                + "--r\nContent-Type: image/png\nContent-Transfer-Encoding: base64\nContent-ID: <img1@x>\n\n" + Png + "\n--r--\n"
                 + "--m\nContent-Type: text/plain; name=\"note.txt\"\nContent-Disposition: attachment; filename=\"note.txt\"\n\nattached text\n--m--\n";
         }
 

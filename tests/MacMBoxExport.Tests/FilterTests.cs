@@ -49,14 +49,14 @@ namespace MacMBoxExport.Tests
             var runner = new ProgramRunner();
             string[] pdfs = Export(runner, new[]
             {
-                Message("Alice <alice@example.com>", "bob@example.com", "Hello one"),
-                Message("Carol <carol@example.com>", "bob@example.com", "Hello two"),
-                Message("Alice <alice@example.com>", "dave@example.com", "Hello three"),
-                Message("Alice <alice@example.com>", "bob@example.com", "Other")
-            }, "click Tab31MainSettingS", "click Tab31FromS", "type Tab31FromSText alice", "click Tab31ToS", "type Tab31ToSText bob",
-                "click Tab31SubS", "type Tab31SubSText hello");
+                Message("Alice <alice@example.com>", "bob@example.com", "Q1-report one"),
+                Message("Carol <carol@example.com>", "bob@example.com", "Q1-report two"),
+                Message("Alice <alice@example.com>", "dave@example.com", "Q1-report three"),
+                Message("Alice <alice@example.com>", "bob@example.com", "Q1 figures")
+            }, "click Tab31MainSettingS", "click Tab31FromS", "type Tab31FromSText alice@example.com", "click Tab31ToS", "type Tab31ToSText bob",
+                "click Tab31SubS", "type Tab31SubSText q1-report");
 
-            Assert.Equal(new[] { "Hello one-04_03_2024.pdf" }, pdfs);
+            Assert.Equal(new[] { "Q1-report one-04_03_2024.pdf" }, pdfs);
         }
 
         // Sent at the same time, received an hour apart: the radios choose which time the filters compare.
