@@ -174,7 +174,7 @@ namespace MacMBoxExport
 		public static string NINE23 = StringTable.Get(25248);
 		public static string NINE24 = StringTable.Get(25261);
 		/// <summary>
-		/// The only literal text in the class. It is not looked up.
+		/// Literal text. It is not looked up.
 		/// </summary>
 		public static string NINE25 = "";
 		public static string LabelText = StringTable.Get(25248);

@@ -1037,7 +1037,7 @@ namespace MacMBoxExport
             // only logged.
             return 200;
         }
-    
+
         /// <summary>
         /// Adds an attached message to the merged document: its page, made from BuildEmlHtml,
         /// is merged after what came before, and its own attachments are saved into newFilePath
@@ -1085,5 +1085,5 @@ namespace MacMBoxExport
                 }
             }
         }
-}
+    }
 }

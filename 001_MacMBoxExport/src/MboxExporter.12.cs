@@ -216,7 +216,6 @@ namespace MacMBoxExport
         }
 
 
-    
         /// <summary>
         /// The message's attachments with their names, media types and bytes.
         /// </summary>
@@ -275,6 +274,6 @@ namespace MacMBoxExport
         {
             return Uri.UnescapeDataString(value ?? "");
         }
-}
+    }
 
 }

@@ -346,7 +346,7 @@ namespace MacMBoxExport
             // Falls back to the matched text unchanged when conversion returns null.
             return TryConvertToLocal(match.Value) ?? match.Value;
         }
-    
+
         /// <summary>
         /// Rewrites the dates in a saved page that carry a zone offset (the RFC 822 form of the
         /// header block, such as "Mon, 01 Jan 2024 10:00:00 +0000") in the local time zone.
@@ -412,5 +412,5 @@ namespace MacMBoxExport
             }
             return 0;
         }
-}
+    }
 }

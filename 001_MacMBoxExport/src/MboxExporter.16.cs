@@ -125,7 +125,7 @@ namespace MacMBoxExport
                 return match.Groups[1].Value + resolved + match.Groups[3].Value;
             }
         }
-    
+
         private sealed partial class CidContext
         {
             internal readonly System.Collections.Generic.Dictionary<string, (string contentType, byte[] data)> AttachmentCache =
@@ -142,5 +142,5 @@ namespace MacMBoxExport
                 }
             }
         }
-}
+    }
 }

@@ -41,7 +41,7 @@ namespace MacMBoxExport
                     strPDFFileName = shortPath;
                     strPDFFileName = strPDFFileName + @"_Output.pdf";
                     counter = 0;
-                    // The first retry adds "\0_Output.pdf" after the short path as a folder
+                    // The first retry adds "/0_Output.pdf" after the short path as a folder
                     // separator, unlike the first candidate, which uses "_Output.pdf" with no
                     // separator.
                     while (File.Exists(strPDFFileName))

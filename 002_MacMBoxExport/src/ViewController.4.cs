@@ -343,7 +343,7 @@ namespace MacMBoxExport
 									}
 
 									string strError = "";
-									// When FourSeven returns 1, the message is skipped and any
+									// When twonine returns false, the message is skipped and any
 									// file already written at MDFileName is removed.
 									if (!Constants.class1Obj.twonine(ref strError, MDFileName))
 									{
@@ -359,9 +359,9 @@ namespace MacMBoxExport
 									if (ConstantsDll.mailMessageObj.Attachments.Count > 0)
 										Directory.CreateDirectory(strTempEmlFilePath);
 
-									// A status of 500 (no PDF) skips the message and deletes MDFileName, a
-									// status of 102 (page images failed) skips it and keeps the file, and any other
-									// status counts as exported.
+									// A status of 500 (no PDF) skips the message and deletes
+									// MDFileName, a status of 102 (page images failed) skips it and
+									// keeps the file, and any other status counts as exported.
 									int iExportStatus = Constants.class1Obj.FourEight(MDFileName, mapiMessageObj, strTempPath, ConstantsDll.bSelectedChcekBox1Val, strListExt, ConstantsDll.bSelectedChcekBox3Val, strTempEmlFilePath, strError, ConstantsDll.bSelectedChcekBox4Val, strProductType, ConstantsDll.bSelectedChcekBox2Val);// To Save All the required Formats with Saving Logic
 									if (iExportStatus == 500)
 									{
@@ -713,9 +713,9 @@ namespace MacMBoxExport
 									string MDFileName;
 
 									string emlname = "";
-									// five fills resultSet with the folders this message belongs
-									// to. Only folders that were chosen, meaning those listed in
-									// inputListFullDirPath, are kept.
+									// ParseMailFolderPaths fills resultSet with the folders this
+									// message belongs to. Only folders that were chosen, meaning
+									// those listed in inputListFullDirPath, are kept.
 									Constants.class1Obj.ParseMailFolderPaths(ConstantsDll.mailMessageObj, FilePathItem, ref resultSet);
 
 									List<string> resultSetFiltered = new List<string>();

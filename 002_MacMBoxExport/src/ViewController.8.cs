@@ -426,8 +426,8 @@ namespace MacMBoxExport
                          if (NodeObj.State == 1) NodeObj.State = 2;
                          else if (NodeObj.State == 2) NodeObj.State = 1;
                          else NodeObj.State = 1; // mixed state make unchecked again
-                         // The new state is pushed to all descendants, then the whole outline is
-                         // reloaded so every row rereads its node's state.
+                         // The new state is pushed to all descendants and its parents updated, then
+                         // the whole outline is reloaded so every row rereads its node's state.
                          ShowAllNodes(NodeObj, NodeObj.State);
                          ShowAllParent(NodeObj.Parent, NodeObj.State);
                          outlineView.ReloadData();

@@ -342,7 +342,7 @@ namespace MacMBoxExport
 				}
 				strProductType = ConstantsDll.strProdTypeG;
 				// For this licence type the licence is verified offline. Any result other than
-				// Success falls back to trial.
+				// Valid falls back to trial.
 				if (ConstantsDll.strProdTypeG != "" + ConstantsDll.Three + "" && ConstantsDll.LabelText == ConstantsDll.NINE24)
 				{
 					string strFetchMsgTab1;

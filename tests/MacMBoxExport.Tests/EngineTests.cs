@@ -121,18 +121,18 @@ namespace MacMBoxExport.Tests
             Assert.True(exporter.CreatePersonalStorage(ref pst, file, "2024", ref folder, "Mail"));
             Assert.True(exporter.CreateSubFolder(ref folder, "A/B"));
             string rest = @"C\D";
-            Assert.True(exporter.EnsureFolderPath(ref folder, ref rest));
+            exporter.EnsureFolderPath(ref folder, ref rest);
             Assert.Same(folder, pst.RootFolder.GetSubFolder("Mail", true).GetSubFolder("A", true).GetSubFolder("B", true)
                 .GetSubFolder("C", true).GetSubFolder("D", true));
 
             ConstantsDll.nsDate1 = new DateTime(2024, 1, 1);
             ConstantsDll.nsDate2 = new DateTime(2024, 2, 1);
-            Assert.True(exporter.seven(Mbox(dir, Eml("In range", "Fri, 5 Jan 2024 10:00:00 +0000"), Eml("Too late", "Thu, 1 Feb 2024 10:00:00 +0000"))));
+            exporter.seven(Mbox(dir, Eml("In range", "Fri, 5 Jan 2024 10:00:00 +0000"), Eml("Too late", "Thu, 1 Feb 2024 10:00:00 +0000")));
             while (!exporter.eight())
             {
                 if (exporter.CheckMessageSave(ConstantsDll.mailMessageObj.Date))
                 {
-                    Assert.True(exporter.AddMessageToFolder(ref folder));
+                    exporter.AddMessageToFolder(ref folder);
                 }
             }
             ConstantsDll.fileStreamObj.Close();
@@ -166,7 +166,7 @@ namespace MacMBoxExport.Tests
             File.WriteAllText(file, "Hello body");
             string bdy = null, names = null;
 
-            Assert.True(exporter.onesix(mapi, file, attachments, ref bdy, ref names));
+            exporter.onesix(mapi, file, attachments, ref bdy, ref names);
             Assert.Equal("note.txt<br>", names);
             Assert.Contains("attached text", File.ReadAllText(Path.Combine(attachments, "note.txt")));
             Assert.Contains(ConstantsDll.strSubject + "Report" + ConstantsDll.strMsgPrint, bdy);

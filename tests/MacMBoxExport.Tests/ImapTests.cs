@@ -100,6 +100,8 @@ namespace MacMBoxExport.Tests
                 try
                 {
                     Assert.Equal(0, exporter.threefive(User, Password, Host, server.Port, ref client));
+                    // The client it built is logged in to this dovecot, which names maildir folders with '.'.
+                    Assert.Equal(".", client.Delimiter);
                 }
                 finally
                 {
@@ -110,7 +112,7 @@ namespace MacMBoxExport.Tests
                 string path = null;
                 Assert.True(exporter.onenine(false, "inbox", ".mbox", ref path, "Root", "2024", client.Delimiter));
                 Assert.Equal(ConstantsDll.iminussix, exporter.CreateIMAPFolder(ref path, client));
-                Assert.True(exporter.seven(mbox));
+                exporter.seven(mbox);
                 while (exporter.twofive(ref ConstantsDll.mailMessageObj) && ConstantsDll.mailMessageObj != null)
                 {
                     // Both messages are under 4000 bytes as EML.

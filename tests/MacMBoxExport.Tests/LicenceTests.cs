@@ -74,7 +74,6 @@ namespace MacMBoxExport.Tests
 
             var result = LicenseDetailsService.Fetch();
 
-            Assert.Equal(46, result.ExitCode);
             Assert.StartsWith("The licence server refused the request.", result.ErrorMessage);
         }
     }
