@@ -1,7 +1,6 @@
 // Stand-in for Aspose.Words (Document, DocumentBuilder, License, SaveFormat), saving PDF through Debian's wkhtmltopdf and PdfSharpCore.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Text;
@@ -143,26 +142,7 @@ namespace Aspose.Words
             File.WriteAllText(htmlFile, htmlText, Encoding.UTF8);
             try
             {
-                var psi = new ProcessStartInfo("wkhtmltopdf")
-                {
-                    UseShellExecute = false,
-                    RedirectStandardError = true,
-                    RedirectStandardOutput = true,
-                };
-                foreach (string arg in new[] { "--quiet", "--encoding", "utf-8", "--enable-local-file-access", htmlFile, pdfFile })
-                {
-                    psi.ArgumentList.Add(arg);
-                }
-                using (Process p = Process.Start(psi))
-                {
-                    p.StandardOutput.ReadToEndAsync();
-                    string err = p.StandardError.ReadToEnd();
-                    p.WaitForExit();
-                    if (!File.Exists(pdfFile) || new FileInfo(pdfFile).Length == 0)
-                    {
-                        throw new IOException("wkhtmltopdf failed: " + err);
-                    }
-                }
+                Stubs.Wkhtmltopdf.Convert(htmlFile, pdfFile);
             }
             finally
             {

@@ -1,6 +1,5 @@
 // Stand-in for iText pdfHTML (HtmlConverter), handing on to Debian's wkhtmltopdf.
 using System;
-using System.Diagnostics;
 using System.IO;
 
 namespace iText.Html2pdf
@@ -24,27 +23,7 @@ namespace iText.Html2pdf
                 {
                     htmlStream.CopyTo(f);
                 }
-                var psi = new ProcessStartInfo("wkhtmltopdf")
-                {
-                    UseShellExecute = false,
-                    RedirectStandardError = true,
-                    RedirectStandardOutput = true,
-                };
-                foreach (string arg in new[] { "--quiet", "--encoding", "utf-8", "--enable-local-file-access", html, pdf })
-                {
-                    psi.ArgumentList.Add(arg);
-                }
-                string err;
-                using (Process p = Process.Start(psi))
-                {
-                    p.StandardOutput.ReadToEndAsync();
-                    err = p.StandardError.ReadToEnd();
-                    p.WaitForExit();
-                }
-                if (!File.Exists(pdf) || new FileInfo(pdf).Length == 0)
-                {
-                    throw new IOException("wkhtmltopdf failed: " + err);
-                }
+                Stubs.Wkhtmltopdf.Convert(html, pdf);
                 using (FileStream f = File.OpenRead(pdf))
                 {
                     f.CopyTo(pdfStream);
