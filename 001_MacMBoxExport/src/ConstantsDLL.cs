@@ -374,6 +374,7 @@ namespace MacMBoxExport
 		public static string excel_ext = ".xls";
 		public static string excel_ext2 = ".xlsx";
 		public static string ppt_ext = ".pptx";
+		public static string ppt_ext2 = ".ppt";
 		public static string txt_ext = ".txt";
 		public static string html_ext = ".html";
 		public static string html_ext2 = ".htm";

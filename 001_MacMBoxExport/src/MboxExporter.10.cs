@@ -71,16 +71,15 @@ namespace MacMBoxExport
                     if (atch.ContentType.MediaType.Equals(ConstantsDll.message_rfc_822, StringComparison.CurrentCultureIgnoreCase))
                     {
                         MailMessage tmpeml = Aspose.Email.MailMessage.Load(atch.ContentStream);
+                        string strEmlName = atchFile_Name;
                         atchFile_Name += ".eml";
                         int i = 1;
                         // Adds a numeric suffix until the name is free, so a duplicate attachment
                         // never overwrites an earlier one.
                         while (File.Exists(strAttPathCreate + @"/" + atchFile_Name))
                         {
-                            // The retry name is built from atch.Name, not from the cleaned name,
-                            // so it can still hold the characters that were replaced above, or be
-                            // empty.
-                            atchFile_Name = atch.Name + @"_" + i.ToString() + ".eml";
+                            // The retry name is built from the cleaned name.
+                            atchFile_Name = strEmlName + @"_" + i.ToString() + ".eml";
                             i = i + 1;
                         }
                         tmpeml.Save(System.IO.Path.Combine(strAttPathCreate, atchFile_Name), Aspose.Email.SaveOptions.DefaultEml);
@@ -329,8 +328,10 @@ namespace MacMBoxExport
                                 }
                                 continue;
                             }
-                            catch
+                            catch (Exception ex)
                             {
+                                string err = string.Format("{0}", ex);
+                                bool kw = LogDll.WriteErrorLog("FourEight() - Exception: " + err + " - Converting Word file ---" + Environment.NewLine);
                                 continue;
                             }
                         }
@@ -363,7 +364,7 @@ namespace MacMBoxExport
                                 continue;
                             }
                         }
-                        else if (v.EndsWith(ConstantsDll.ppt_ext, StringComparison.CurrentCultureIgnoreCase) || v.EndsWith(ConstantsDll.ppt_ext, StringComparison.CurrentCultureIgnoreCase))
+                        else if (v.EndsWith(ConstantsDll.ppt_ext, StringComparison.CurrentCultureIgnoreCase) || v.EndsWith(ConstantsDll.ppt_ext2, StringComparison.CurrentCultureIgnoreCase))
                         {
                             try
                             {
@@ -930,9 +931,10 @@ namespace MacMBoxExport
                                     bool pe = LogDll.WriteErrorLog("FourEight() - Exception: " + err + " - Converting page image ---" + Environment.NewLine);
                                 }
 
-                                // If the conversion above failed, opening this file throws, and
-                                // the catch deletes every page image and returns 102.
-                                FileStream pageStream = new FileStream(strPageImage + @".pdf", FileMode.Open, FileAccess.Read);
+                                // If the conversion above failed, reading this file throws, and
+                                // the catch deletes every page image and returns 102. The page is
+                                // read into memory, so no file stays open and both deletes work.
+                                MemoryStream pageStream = new MemoryStream(File.ReadAllBytes(strPageImage + @".pdf"));
                                 PdfDocumentBase.Merge(imagePdf, pageStream);
                                 File.Delete(strPageImage);
                                 File.Delete(strPageImage + @".pdf");

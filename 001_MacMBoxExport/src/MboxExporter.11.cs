@@ -158,10 +158,10 @@ namespace MacMBoxExport
                         var cte = (MimeHeaderValue(headers, "Content-Transfer-Encoding") ?? "")
                             .ToLowerInvariant();
                         var body = chunk.Substring(bodyStart);
-                        // The body is cut at the first "--", taken as the next MIME boundary. Any
-                        // "----" also contains "--", so the second search finds nothing the first
-                        // missed.
-                        var boundary = body.IndexOf("--",
+                        // The body is cut at the first line that starts with "--", taken as the next
+                        // MIME boundary. Any "----" also contains "--", so the second search finds
+                        // nothing the first missed.
+                        var boundary = body.IndexOf("\n--",
                             StringComparison.Ordinal);
                         if (boundary < 0) boundary = body.IndexOf("----",
                             StringComparison.Ordinal);

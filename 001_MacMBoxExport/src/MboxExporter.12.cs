@@ -82,6 +82,14 @@ namespace MacMBoxExport
 
             if (map.Count == 0) return html;
 
+            // Linked cid: images are wrapped while their references still read cid:.
+            html = System.Text.RegularExpressions.Regex.Replace(html,
+               @"(?is)<a\b[^>]*>(?:(?!</a>).)*(?:<img\b[^>]*?src\s*=\s*""cid:[^""]+""[^>]*?>)(?:(?!</a>).)*</a>",
+               m => "<div class=\"cid-img-anchor\" style=\"display:block; width:100%; margin:12px 0;\">" +
+                    m.Value +
+                    "</div>",
+               System.Text.RegularExpressions.RegexOptions.Singleline);
+
             // 3) Resolve cid: references
             html = System.Text.RegularExpressions.Regex.Replace(html, @"(?i)src\s*=\s*""cid:([^""]+)""",
                 m => {
@@ -95,13 +103,6 @@ namespace MacMBoxExport
                         ? $"src=\"data:{System.Net.WebUtility.HtmlEncode(hit.ct)};base64,{System.Convert.ToBase64String(hit.bytes)}\""
                         : m.Value;
                 });
-
-            html = System.Text.RegularExpressions.Regex.Replace(html,
-               @"(?is)<a\b[^>]*>(?:(?!</a>).)*(?:<img\b[^>]*?src\s*=\s*""cid:[^""]+""[^>]*?>)(?:(?!</a>).)*</a>",
-               m => "<div class=\"cid-img-anchor\" style=\"display:block; width:100%; margin:12px 0;\">" +
-                    m.Value +
-                    "</div>",
-               System.Text.RegularExpressions.RegexOptions.Singleline);
 
             return html;
         }
@@ -122,7 +123,7 @@ namespace MacMBoxExport
 
             // Body: prefer HTML; fallback to <pre>Body</pre>
             string bodyHtml = !string.IsNullOrEmpty(mail.HtmlBody)
-                ? InlineEmlCidImages(mail.HtmlBody, mail, rawEml)
+                ? InlineEmlCidImages(RemoveScripts(mail.HtmlBody), mail, rawEml)
                 : "<div class=\"body\"><pre style=\"font-family:inherit;white-space:pre-wrap;margin:0\">" + HtmlEncodeOrEmpty(mail.Body) + "</pre></div>";
 
             var atts = CollectEmlAttachments(mail);
@@ -265,6 +266,16 @@ namespace MacMBoxExport
             var at = cid == null ? -1 : cid.Trim().Trim('<', '>').IndexOf('@');
             if (at > 0) AddAliases(map, cid.Trim().Trim('<', '>').Substring(0, at), ct, bytes);
             AddAliases(map, resource.ContentType?.Name, ct, bytes);
+        }
+
+        /// <summary>
+        /// The HTML without its script elements and on... event-handler attributes, so nothing a
+        /// message carries runs when its page is converted or opened.
+        /// </summary>
+        public static string RemoveScripts(string html)
+        {
+            html = System.Text.RegularExpressions.Regex.Replace(html, @"(?is)<script\b.*?(</script\s*>|$)", "");
+            return System.Text.RegularExpressions.Regex.Replace(html, @"(?i)(?<=<[a-z][^>]*)\s+on[a-z]+\s*=\s*(""[^""]*""|'[^']*'|[^\s>]+)", "");
         }
 
         /// <summary>

@@ -29,9 +29,9 @@ namespace MacMBoxExport
 
             try
             {
-                // SenderPart is filled only when the From text is longer than 51 characters, so
-                // for shorter senders it stays empty and the name begins with " - ".
-                if (mailMessages.From.ToString().Length > 51)
+                // SenderPart is filled whenever there is a From text; with none it stays empty and
+                // the name begins with " - ".
+                if (mailMessages.From.ToString().Length > 0)
                 {
                     SenderPart = mailMessages.From.ToString();
                     string tempSrubbingFileName = SenderPart.Trim();
@@ -147,9 +147,9 @@ namespace MacMBoxExport
                 string strOfMess = getStringFromMessage(mapiMessageObj);
 
                 // The first message with a given hash is kept and recorded, and later ones are
-                // reported as duplicates. Every message whose hashing throws gets "", so the
-                // second such message also counts as a duplicate.
-                if (!strMD5EMLS.Contains(strOfMess))
+                // reported as duplicates. A message whose hashing throws gets "", which is never a
+                // duplicate.
+                if (strOfMess == "" || !strMD5EMLS.Contains(strOfMess))
                 {
                     strMD5EMLS.Add(strOfMess);
                 }
@@ -399,8 +399,8 @@ namespace MacMBoxExport
             }
             catch
             {
-                // Any unexpected failure yields "" instead of a hash, and the caller treats ""
-                // like any other hash value.
+                // Any unexpected failure yields "" instead of a hash, which the caller never takes
+                // for a duplicate.
                 return "";
             }
         }

@@ -169,7 +169,7 @@ namespace MacMBoxExport
                         if (DateTime.Compare(dtTimeMailMessage, Date1) >= 0)
                         {
                             DateTime Date2 = new DateTime(nsDate2.Year, nsDate2.Month, nsDate2.Day, 23, 59, 59);
-                            if (DateTime.Compare(dtTimeMailMessage, Date2) < 0)
+                            if (DateTime.Compare(dtTimeMailMessage, Date2) <= 0)
                             {
                                 iMatchDate++;
                             }
@@ -288,7 +288,7 @@ namespace MacMBoxExport
                     
                     ConstantsDll.mailMessageObj.Save(ms, saveOptions);
                     // Decoded as UTF-8 to match the encoding used when the page is written back.
-                    string htmlContent = Encoding.UTF8.GetString(ms.ToArray());
+                    string htmlContent = RemoveScripts(Encoding.UTF8.GetString(ms.ToArray()));
                     // Fix iframe issues
                     htmlContent = htmlContent.Replace("</iframe>", "</iframe><br>");
                     // Self-closed iframes such as "<iframe src=x/>" are expanded to an explicit

@@ -57,9 +57,7 @@ namespace MacMBoxExport
                 if (mailMessages.From.ToString().Length > 0)
                 {
                     From = mailMessages.From.ToString();
-                    // Trim returns a new string that is not assigned here, so leading and trailing
-                    // spaces stay in From.
-                    From.Trim();
+                    From = From.Trim();
                     From = From.Replace("\"", "");
                     From = From.Replace("'", "");
                     From = From.Replace(":", "");

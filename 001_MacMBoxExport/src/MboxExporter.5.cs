@@ -97,7 +97,8 @@ namespace MacMBoxExport
 						strFolderPath = strFolderPath.Replace(",", "");
 						strFolderPath = strFolderPath.Replace("?", "");
 						strFolderPath = strFolderPath.Replace("-", "");
-						strFolderPath = strFolderPath.Replace("%", "");
+						// "%e" stays for the separator restore below.
+						strFolderPath = System.Text.RegularExpressions.Regex.Replace(strFolderPath, "%(?!e)", "");
 						strFolderPath = strFolderPath.Replace("*", "");
 
 						strFolderPath = strFolderPath.Replace("3BA", "");

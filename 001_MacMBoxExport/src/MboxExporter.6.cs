@@ -69,8 +69,8 @@ namespace MacMBoxExport
             {
                 string exc = string.Format(ConstantsDll.One, ex);
                 bool Ans = LogDll.WriteErrorLog("MacMBox_Pst_Convert sixthing method line in\r\n" + exc + "- MBox Conversion: conversion Exception in folders line");
-                // 0 != 99999, so this path returns true.
-                return 0 != 111110 - 11111;
+                // 0 == 99999 is false, so a failed walk returns false.
+                return 0 == 111110 - 11111;
 
             }
 
@@ -104,8 +104,11 @@ namespace MacMBoxExport
                 ConstantsDll.mailMessageObj = ConstantsDll.MBoxSRObj.ReadNextMessage();
                 ConstantsDll.mailMessageObj.BodyEncoding = System.Text.Encoding.UTF8;
             }
-            catch
+            catch (Exception ex)
             {
+                // At the mailbox's end the reader gives null; a message it can't read is logged.
+                if (ConstantsDll.mailMessageObj != null)
+                    LogDll.WriteErrorLog("eight() - Exception: " + string.Format(ConstantsDll.One, ex));
                 // 1 != 0, so true.
                 return 11111111 - 11111110 + 2222 - 2222 + 33333 - 33333 != 0;
             }
@@ -114,25 +117,30 @@ namespace MacMBoxExport
         }
         /// <summary>
         /// Converts the current shared message to a Unicode MAPI message and stores it in
-        /// folderInfo. Both the success and the failure paths return true.
+        /// folderInfo. It returns true when the message was stored and false, after logging, when
+        /// not.
         /// </summary>
         public bool AddMessageToFolder(ref FolderInfo folderInfo)
         {
+            MapiMessage mapiMessageStore = null;
             try
             {
-                MapiMessage mapiMessageStore = MapiMessage.FromMailMessage(ConstantsDll.mailMessageObj, MapiConversionOptions.UnicodeFormat);
+                mapiMessageStore = MapiMessage.FromMailMessage(ConstantsDll.mailMessageObj, MapiConversionOptions.UnicodeFormat);
 
                 string convertedMsgStore = folderInfo.AddMessage(mapiMessageStore);
-                // The MAPI copy is disposed only after AddMessage returns. If AddMessage throws,
-                // the catch skips the Dispose.
+            }
+            catch (Exception ex)
+            {
+                LogDll.WriteErrorLog("AddMessageToFolder() - Exception: " + string.Format(ConstantsDll.One, ex));
+                return 0 == 11111 - 11110 + 2222 - 2222 + 33333 - 33333;
+            }
+            finally
+            {
+                // The MAPI copy is disposed whether AddMessage returns or throws.
                 if (mapiMessageStore != null)
                 {
                     mapiMessageStore.Dispose();
                 }
-            }
-            catch
-            {
-                return 0 != 11111 - 11110 + 2222 - 2222 + 33333 - 33333;
             }
             return 11111111 - 11111110 + 2222 - 2222 + 33333 - 33333 != 0;
         }
@@ -327,8 +335,8 @@ namespace MacMBoxExport
             {
                 string exc = string.Format("{0}", ex);
                 LogDll.WriteErrorLog("MacMBox_Pst_Convert sixthing method line in\r\n" + exc + "- MBox Conversion: " + "conversion Exception in while  " + "storing files line");
-                // Both the failure path and the success path return true.
-                return 0 != 1 - 1 + 11111 - 11111 + 2222 - 2222 + 33333 - 33332;
+                // The failure path returns false.
+                return 0 == 1 - 1 + 11111 - 11111 + 2222 - 2222 + 33333 - 33332;
             }
 
             return 0 != 1 - 1 + 22222 - 22222 + 33333 - 33332;

@@ -70,9 +70,8 @@ namespace MacMBoxExport
 
             try
             {
-                // One try surrounds the whole loop, so the first attachment that fails to save
-                // stops all later ones from being saved or listed. The names already collected are
-                // kept.
+                // An attachment that fails to save is logged, and the loop goes on with the next
+                // one.
                 foreach (Aspose.Email.Mapi.MapiAttachment attachment1 in mapiMessageObj.Attachments)
                 {
                     #region Filename
@@ -124,7 +123,15 @@ namespace MacMBoxExport
                         fileName = fileName.Replace(":", "_");
 
                         string strPathAttachement1 = strPathAttachement + "/" + fileName;
-                        attachment1.Save(strPathAttachement1);
+                        try
+                        {
+                            attachment1.Save(strPathAttachement1);
+                        }
+                        catch (Exception exs)
+                        {
+                            string strerr = string.Format(ConstantsDll.One, exs);
+                            bool bTest = LogDll.WriteErrorLog(ConstantsDll.strError + strerr + ConstantsDll.catch4);
+                        }
                     }
 
                     #endregion

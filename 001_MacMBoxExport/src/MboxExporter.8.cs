@@ -225,9 +225,9 @@ namespace MacMBoxExport
                 if (strPDFFileName.Length > 260)
                 {
                     string strTrimmedName = "";
-                    // Keeps only the last 260 characters of the source name, extension included,
-                    // and ".pdf" is then added after them.
-                    strTrimmedName = strActualFileName.Remove(0, strActualFileName.Length - 260);
+                    // Keeps the first 250 characters of the PDF name, its folders included, so
+                    // ".pdf" and a clash number still fit in 260.
+                    strTrimmedName = strPDFFileName.Remove(250);
                     strPDFFileName = strTrimmedName;
                     
                     strPDFFileName = strPDFFileName + ".pdf";
@@ -249,10 +249,10 @@ namespace MacMBoxExport
             {
                 string One = string.Format(ConstantsDll.One, ex);
                 bool blnSuccessError = LogDll.WriteErrorLog(@"From Class1File" + One + @"twonine");
-                // On any failure the source file is deleted, and the method still reports true.
+                // On any failure the source file is deleted, and the method reports false.
                 if (File.Exists(strActualFileName))
                 { File.Delete(strActualFileName); }
-                return true;
+                return false;
             }
         }
         public bool threezero(string strActualFileName, string strPDFFileName)

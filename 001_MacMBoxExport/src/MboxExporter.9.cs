@@ -29,24 +29,23 @@ namespace MacMBoxExport
                     strPDFFileName = temp + @"/" + strFileSavingName + @"/" + counter.ToString() + @"_Output.pdf";
                     counter += 1;
                 }
-                // 259 characters is the classic Windows path limit. A longer name is rebuilt from
-                // only the last 11 characters of the source name.
+                // 259 characters is the classic Windows path limit. A longer name is rebuilt in the
+                // source's folder from only the last 11 characters of the source name.
                 if (strPDFFileName.Length > 259)
                 {
                     string shortPath = "";
                     // Remove(0, Length - 11) keeps the trailing 11 characters. For a source name
                     // of 40 characters it drops the first 29. A name shorter than 11 characters
                     // makes the count negative and throws.
-                    shortPath = strActualFileName.Remove(0, strActualFileName.Length - 11);
+                    shortPath = Path.GetDirectoryName(strActualFileName) + @"/" + strActualFileName.Remove(0, strActualFileName.Length - 11);
                     strPDFFileName = shortPath;
                     strPDFFileName = strPDFFileName + @"_Output.pdf";
                     counter = 0;
-                    // The first retry adds "/0_Output.pdf" after the short path as a folder
-                    // separator, unlike the first candidate, which uses "_Output.pdf" with no
-                    // separator.
+                    // The retries add "_0_Output.pdf", "_1_Output.pdf", ... after the short path,
+                    // in the same folder.
                     while (File.Exists(strPDFFileName))
                     {
-                        strPDFFileName = shortPath + @"/" + counter.ToString() + @"_Output.pdf";
+                        strPDFFileName = shortPath + @"_" + counter.ToString() + @"_Output.pdf";
                         counter += 1;
                     }
                 }
@@ -280,13 +279,13 @@ namespace MacMBoxExport
                 if (strPDFFileName.Length > 259)
                 {
                     string shortPath = "";
-                    shortPath = strActualFileName.Remove(0, strActualFileName.Length - 11);
+                    shortPath = Path.GetDirectoryName(strActualFileName) + @"/" + strActualFileName.Remove(0, strActualFileName.Length - 11);
                     strPDFFileName = shortPath;
                     strPDFFileName = strPDFFileName + @"_Output.docx";
                     int counter = 0;
                     while (File.Exists(strPDFFileName))
                     {
-                        strPDFFileName = shortPath + @"/" + counter.ToString() + @"_Output.docx";
+                        strPDFFileName = shortPath + @"_" + counter.ToString() + @"_Output.docx";
                         counter += 1;
                     }
                 }
@@ -319,13 +318,13 @@ namespace MacMBoxExport
                 if (strPDFFileName.Length > 259)
                 {
                     string shortPath = "";
-                    shortPath = strActualFileName.Remove(0, strActualFileName.Length - 11);
+                    shortPath = Path.GetDirectoryName(strActualFileName) + @"/" + strActualFileName.Remove(0, strActualFileName.Length - 11);
                     strPDFFileName = shortPath;
                     strPDFFileName = strPDFFileName + @"_Output.pptx";
                     int counter = 0;
                     while (File.Exists(strPDFFileName))
                     {
-                        strPDFFileName = shortPath + @"/" + counter.ToString() + @"_Output.pptx";
+                        strPDFFileName = shortPath + @"_" + counter.ToString() + @"_Output.pptx";
                         counter += 1;
                     }
                 }
@@ -358,14 +357,14 @@ namespace MacMBoxExport
                 NReco.PdfGenerator.HtmlToPdfConverter converter = new NReco.PdfGenerator.HtmlToPdfConverter();
                 converter.License.SetLicenseKey("BelvaVel", "YOUR_NRECO_LICENSE_KEY");
                 converter.WkHtmlToPdfExeName = "wkhtmltopdf.exe";
-                // "--images" is passed only when ConstantsDll.bExImage is false.
+                // "--images" is passed when ConstantsDll.bExImage is false, "--no-images" when true.
                 if (!ConstantsDll.bExImage)
                 {
                     converter.CustomWkHtmlPageArgs = "--disable-smart-shrinking --page-size A4 --page-height 2000mm --images";
                 }
                 else
                 {
-                    converter.CustomWkHtmlPageArgs = "--disable-smart-shrinking --page-size A4 --page-height 2000mm";
+                    converter.CustomWkHtmlPageArgs = "--disable-smart-shrinking --page-size A4 --page-height 2000mm --no-images";
                 }
                 converter.PdfToolPath = "resources/WkHtmlToPdf";
                 converter.GeneratePdfFromFile(strActualFileName, null, strPDFFileName);
@@ -378,9 +377,9 @@ namespace MacMBoxExport
 ", ex);
                 bool logged = LogDll.WriteErrorLog("" + message + @"[convert2pdf()]PDFconvert_fileSize
 " );
-                if (message.IndexOf("Process exited abnormally, ExitCode=") == 0)
+                if (ex.Message.IndexOf("Process exited abnormally, ExitCode=") == 0)
                 {
-                    if (message.IndexOf("File.Open(string pdfFilePath, FileMode.Create, FileAccess.Write, FileShare.None);") == 0)
+                    if (message.IndexOf("File.Open(string pdfFilePath, FileMode.Create, FileAccess.Write, FileShare.None);") >= 0)
                     {
                         return true;
                     }

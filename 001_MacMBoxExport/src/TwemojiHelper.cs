@@ -15,7 +15,7 @@ namespace MacMBoxExport
         {
             if (string.IsNullOrEmpty(html)) return html;
 
-            string pattern = @"([\uD800-\uDBFF][\uDC00-\uDFFF]|([\u0023\u002A\u0030-\u0039]\uFE0F?\u20E3)|([\u1F0CF\u1F170-\u1F19A\u1F1E6-\u1F1FF\u1F200-\u1F2FF\u1F300-\u1F5FF\u1F600-\u1F64F\u1F680-\u1F6FF\u1F900-\u1F9FF\u1FA70-\u1FAFF])|(\u00A9|\u00AE|[\u203C\u2049\u2122\u2139\u2194-\u2199\u21A9-\u21AA\u231A\u231B\u2328\u23CF\u23E9-\u23EF\u23F1\u23F2\u23F8-\u23FA\u24C2\u25AA\u25AB\u25B6\u25C0\u25FB\u25FC\u25FD\u2600-\u2604\u260E\u2611\u2614\u2615\u2618\u2620\u2622\u2623\u2626\u262A\u262E\u262F\u2638-\u263A\u2648-\u2653\u265F\u2660\u2663\u2665\u2666\u2668\u267B\u267E\u267F\u2692\u2694-\u2697\u2699\u269B\u269C\u26A0\u26A7\u26AA\u26B0\u26B1\u26BD\u26BE\u26C4\u26C8\u26CF\u26D1\u26E9\u26F0-\u26F5\u26F8-\u26FA\u2702\u2708\u2709\u270F\u2712\u2714\u2716\u271D\u2721\u2733\u2734\u2744\u2747\u2757\u2763\u2764\u27A1\u2934\u2935\u2B05-\u2B07\u2B1B\u2B1C\u2B50\u2B55\u3030\u303D\u3297\u3299\uFE0F]))+";
+            string pattern = @"([\uD800-\uDBFF][\uDC00-\uDFFF]|([\u0023\u002A\u0030-\u0039]\uFE0F?\u20E3)|(\uD83C[\uDCCF\uDD70-\uDD9A\uDDE6-\uDDFF\uDE00-\uDEFF\uDF00-\uDFFF]|\uD83D[\uDC00-\uDE4F\uDE80-\uDEFF]|\uD83E[\uDD00-\uDDFF\uDE70-\uDEFF])|(\u00A9|\u00AE|[\u203C\u2049\u2122\u2139\u2194-\u2199\u21A9-\u21AA\u231A\u231B\u2328\u23CF\u23E9-\u23EF\u23F1\u23F2\u23F8-\u23FA\u24C2\u25AA\u25AB\u25B6\u25C0\u25FB\u25FC\u25FD\u2600-\u2604\u260E\u2611\u2614\u2615\u2618\u2620\u2622\u2623\u2626\u262A\u262E\u262F\u2638-\u263A\u2648-\u2653\u265F\u2660\u2663\u2665\u2666\u2668\u267B\u267E\u267F\u2692\u2694-\u2697\u2699\u269B\u269C\u26A0\u26A7\u26AA\u26B0\u26B1\u26BD\u26BE\u26C4\u26C8\u26CF\u26D1\u26E9\u26F0-\u26F5\u26F8-\u26FA\u2702\u2708\u2709\u270F\u2712\u2714\u2716\u271D\u2721\u2733\u2734\u2744\u2747\u2757\u2763\u2764\u27A1\u2934\u2935\u2B05-\u2B07\u2B1B\u2B1C\u2B50\u2B55\u3030\u303D\u3297\u3299\uFE0F]))+";
 
             // Each run of emoji-like characters is replaced as a whole, so a multi-part sequence
             // maps to a single image file.
@@ -23,16 +23,22 @@ namespace MacMBoxExport
             {
                 var codePoints = new List<int>();
 
-                foreach (Match m in Regex.Matches(match.Value, @"\\[uU]([0-9A-Fa-f]{4,6})|&#(x?[0-9A-Fa-f]+);"))
+                // The run's own characters give the code points, a surrogate pair one; escape text
+                // such as \u2764 or &#128512; gives its number.
+                foreach (Match m in Regex.Matches(match.Value, @"\\[uU]([0-9A-Fa-f]{4,6})|&#(x?[0-9A-Fa-f]+);|[\uD800-\uDBFF][\uDC00-\uDFFF]|."))
                 {
                     int code;
                     if (m.Groups[1].Success)
                     {
-                        code = int.Parse(m.Groups[1].Value.Substring(1), System.Globalization.NumberStyles.HexNumber);
+                        code = int.Parse(m.Groups[1].Value, System.Globalization.NumberStyles.HexNumber);
+                    }
+                    else if (m.Groups[2].Success)
+                    {
+                        code = int.Parse(m.Groups[2].Value);
                     }
                     else
                     {
-                        code = int.Parse(m.Groups[2].Value);
+                        code = char.ConvertToUtf32(m.Value, 0);
                     }
                     codePoints.Add(code);
                 }

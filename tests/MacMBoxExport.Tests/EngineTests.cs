@@ -160,14 +160,17 @@ namespace MacMBoxExport.Tests
             var exporter = new MboxExporter();
             string dir = NewDir();
             string attachments = Directory.CreateDirectory(Path.Combine(dir, "att")).FullName;
-            ConstantsDll.mailMessageObj = Load(Related());
+            // An attachment whose name is too long to save comes first; the next one is still saved.
+            string longName = new string('n', 300);
+            ConstantsDll.mailMessageObj = Load(Related().Replace("--m\nContent-Type: text/plain; name=\"note.txt\"",
+                "--m\nContent-Disposition: attachment; filename=\"" + longName + "\"\n\nlong\n--m\nContent-Type: text/plain; name=\"note.txt\""));
             MapiMessage mapi = MapiMessage.FromMailMessage(ConstantsDll.mailMessageObj, MapiConversionOptions.UnicodeFormat);
             string file = Path.Combine(dir, "mail.html");
             File.WriteAllText(file, "Hello body");
             string bdy = null, names = null;
 
             exporter.onesix(mapi, file, attachments, ref bdy, ref names);
-            Assert.Equal("note.txt<br>", names);
+            Assert.Equal(longName + "<br>note.txt<br>", names);
             Assert.Contains("attached text", File.ReadAllText(Path.Combine(attachments, "note.txt")));
             Assert.Contains(ConstantsDll.strSubject + "Report" + ConstantsDll.strMsgPrint, bdy);
             Assert.Equal(bdy, File.ReadAllText(file));

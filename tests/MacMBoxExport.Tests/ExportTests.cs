@@ -97,16 +97,21 @@ namespace MacMBoxExport.Tests
             using (var zip = new System.IO.Compression.ZipArchive(docx, System.IO.Compression.ZipArchiveMode.Create, true))
             using (var writer = new StreamWriter(zip.CreateEntry("word/document.xml").Open()))
                 writer.Write("<w:document xmlns:w=\"http://schemas.openxmlformats.org/wordprocessingml/2006/main\"><w:body><w:p><w:r><w:t>Word words</w:t></w:r></w:p></w:body></w:document>");
+            var ppt = new MemoryStream();
+            using (var zip = new System.IO.Compression.ZipArchive(ppt, System.IO.Compression.ZipArchiveMode.Create, true))
+            using (var writer = new StreamWriter(zip.CreateEntry("ppt/slides/slide1.xml").Open()))
+                writer.Write("<p:sld xmlns:p=\"p\" xmlns:a=\"a\"><a:p><a:t>Slide words</a:t></a:p></p:sld>");
             string Part(string type, string name, string body) =>
                 "--B\nContent-Type: " + type + "\nContent-Disposition: attachment; filename=\"" + name + "\"\n" + body + "\n";
             string mbox = "From a@example.com Mon Mar  4 10:00:00 2024\nFrom: a@example.com\nTo: b@example.com\n" +
                 "Subject: =?utf-8?B?" + Convert.ToBase64String(Encoding.UTF8.GetBytes("Grüße")) + "?=\nDate: Mon, 04 Mar 2024 10:00:00 +0000\n" +
                 "MIME-Version: 1.0\nContent-Type: multipart/mixed; boundary=\"B\"\n\n" +
                 "--B\nContent-Type: multipart/related; boundary=\"R\"\n\n" +
-                "--R\nContent-Type: text/html\n\n<p>Html body</p><img src=\"cid:dot@x\">\n" +
+                "--R\nContent-Type: text/html\n\n<p onclick=\"go()\">Html body</p><img src=\"cid:dot@x\"><script>document.write('Scripted')</script>\n" +
                 "--R\nContent-Type: image/png\nContent-ID: <dot@x>\nContent-Transfer-Encoding: base64\n\n" + png + "\n--R--\n" +
                 Part("application/vnd.openxmlformats-officedocument.wordprocessingml.document", "a.docx", "Content-Transfer-Encoding: base64\n\n" + Convert.ToBase64String(docx.ToArray())) +
                 Part("text/html", "b.html", "\n<p>Html words</p>") +
+                Part("application/vnd.ms-powerpoint", "e.ppt", "Content-Transfer-Encoding: base64\n\n" + Convert.ToBase64String(ppt.ToArray())) +
                 Part("image/png", "c.png", "Content-Transfer-Encoding: base64\n\n" + png) +
                 Part("message/rfc822", "d.eml", "\nFrom: c@example.com\nSubject: Inner\nContent-Type: text/plain\n\nInner words") +
                 "--B--\n";
@@ -118,8 +123,10 @@ namespace MacMBoxExport.Tests
             string pdf = Pdfs(runner).Single();
             Assert.StartsWith("Grüße-04_03_2024", Path.GetFileName(pdf));
             string text = EngineTests.Run("pdftotext", pdf, "-");
-            foreach (string words in new[] { "Html body", "Word words", "Html words", "Inner words" })
+            foreach (string words in new[] { "Html body", "Word words", "Html words", "Inner words", "Slide words" })
                 Assert.Contains(words, text);
+            // The body's script doesn't run in its page.
+            Assert.DoesNotContain("Scripted", text);
             // The inline image and the attached one, each on its page.
             Assert.True(EngineTests.Run("pdfimages", "-list", pdf).Split('\n').Count(l => l.Contains(" image ")) >= 2);
         }
@@ -188,6 +195,7 @@ namespace MacMBoxExport.Tests
             Assert.Equal("05_03_2024_14", Engine.GetSavingName(mapi, mail, 7, 12));
             Assert.Equal("7", Engine.GetSavingName(mapi, mail, 7, 15));
             Assert.Equal("", Engine.GetSavingName(mapi, mail, 7, 16));
+            Assert.Equal("ann@example.com - 2024-3-5 - a.txt", Engine.GetAttSavingName(mapi, mail, "a.txt"));
         }
 
         [Fact]
@@ -206,6 +214,28 @@ namespace MacMBoxExport.Tests
             string pdf = "";
             Assert.False(Engine.MakeUniquePdfName(ref pdf, dir + "/Msg.htm", dir, "Msg"));
             Assert.Equal(dir + "/Msg/0_Output.pdf", pdf);
+
+            // Names past 259 characters are shortened in the same folder.
+            string name = new string('m', 260);
+            File.WriteAllText(dir + "/mmmmmm.html_Output.pdf", "");
+            Assert.False(Engine.MakeUniquePdfName(ref pdf, dir + "/" + name + ".html", dir, "Msg"));
+            Assert.Equal(dir + "/mmmmmm.html_0_Output.pdf", pdf);
+            Assert.True(Engine.twonine(ref pdf, dir + "/" + name + ".html"));
+            Assert.Equal((dir + "/" + name).Remove(250) + ".pdf", pdf);
+        }
+
+        [Fact]
+        public void SnapshotFolderPathsKeepTheirSeparatorsAndEmojiBecomeImages()
+        {
+            string folder = "/Snapshots%exy&#%ez";
+            Engine.CheckEncodedFolder(ref folder);
+            Assert.Equal("Snapshots/xy/z", folder);
+
+            string twemoji = Path.Combine(TestHome.NewHome(), "twemoji");
+            Directory.CreateDirectory(twemoji);
+            File.WriteAllText(Path.Combine(twemoji, "1f600.png"), "");
+            Assert.Equal("<p>Hi<img class=\"emoji\" src=\"" + new Uri(Path.Combine(twemoji, "1f600.png")).AbsoluteUri + "\" draggable=\"false\" /></p>",
+                TwemojiHelper.ReplaceEmoji("<p>Hi\U0001F600</p>", twemoji));
         }
     }
 }
