@@ -536,13 +536,14 @@ namespace MacMBoxExport
 											{
 												// If reading a message throws, one more read is
 												// tried. If that also throws, the outer catch logs
-												// it and the loop repeats with the old message.
+												// it and the scan of this file ends.
 												eachMsg = reader.ReadNextMessage();
 											}
 											catch (Exception e)
 											{
 												string errorMessage = string.Format(ConstantsDll.One, e);
 												LogDll.WriteErrorLog(" " + errorMessage + " in VC.FDFT2.010");
+												eachMsg = null;
 												eachMsg = reader.ReadNextMessage();
 											}
 										}
@@ -803,6 +804,7 @@ namespace MacMBoxExport
 										{
 											string errorMessage = string.Format(ConstantsDll.One, e);
 											LogDll.WriteErrorLog(" " + errorMessage + " in VC.FDFT2.010");
+											eachMsg = null;
 											eachMsg = reader.ReadNextMessage();
 										}
 									}
