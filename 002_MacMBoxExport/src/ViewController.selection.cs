@@ -152,14 +152,14 @@ namespace MacMBoxExport
 
 								LastDirName.Substring(LastDirName.Length - 10);
 
-								Node rootnode = nodeTree;
+								Node rootnode = tempNode;
 								int defFlag = 0;
 								// FindNode walks the path segments below rootDir and returns 1
 								// when some leading folders already exist in the tree. In that
 								// case defFlag holds how many matched and rootnode holds the
 								// deepest match.
 								int nodefound = FindNode(ref rootnode, rootDir, LastDirName, ref defFlag);
-								Node tempNode1 = treeObj;
+								Node tempNode1 = (nodefound == 1) ? rootnode : tempNode;
 								string[] subdirArr = Constants.class1Obj.getSubDirInfo(rootDir, LastDirName);
 								if (subdirArr == null)
 								{
