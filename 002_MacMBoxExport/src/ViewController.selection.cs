@@ -407,11 +407,14 @@ namespace MacMBoxExport
 																foundString = Encoding.UTF8.GetString(encodedBytes);
 																FolderList = FolderList.Remove(0, found + 1);
 																// mFolder[i] deduplicates folder paths across all
-																// messages and files of one input item. Each path
-																// builds nodes only once.
-																if (ConstantsDll.mFolder[i].ContainsKey(foundString) == false)
+																// messages of each file of one input item, keyed
+																// with the file's path, so each path builds nodes
+																// once a file. The plain path is kept for the
+																// export's per-folder counts.
+																if (ConstantsDll.mFolder[i].ContainsKey(fileObj + "/" + foundString) == false)
 																{
-																	ConstantsDll.mFolder[i].Add(foundString, 0);
+																	ConstantsDll.mFolder[i].Add(fileObj + "/" + foundString, 0);
+																	ConstantsDll.mFolder[i].TryAdd(foundString, 0);
 																	string FName2 = "";
 																	// A path with a slash becomes a nested folder node
 																	// named by its last segment. A flat name returns 2
@@ -462,9 +465,10 @@ namespace MacMBoxExport
 															// or the whole value when there was no comma. It
 															// goes through the same deduplication and node
 															// building.
-															if (ConstantsDll.mFolder[i].ContainsKey(FolderList) == false)
+															if (ConstantsDll.mFolder[i].ContainsKey(fileObj + "/" + FolderList) == false)
 															{
-																ConstantsDll.mFolder[i].Add(FolderList, 0);
+																ConstantsDll.mFolder[i].Add(fileObj + "/" + FolderList, 0);
+																ConstantsDll.mFolder[i].TryAdd(FolderList, 0);
 																string FName2 = "";
 																temp = FolderList.LastIndexOf("/");
 																if (temp != -1)
