@@ -830,10 +830,11 @@ namespace MacMBoxExport
 												}
 
 												int iExportStatus_SelectFiles = Constants.class1Obj.FourEight(MDFileName, mapiMessageObj, strTempPath, ConstantsDll.bSelectedChcekBox1Val, strListExt, ConstantsDll.bSelectedChcekBox3Val, ExhaustFullDirPath, AttachmentPath, ConstantsDll.bSelectedChcekBox4Val, strProductType, ConstantsDll.bSelectedChcekBox2Val);
+												// A failed status skips only this folder; the
+												// message stays loaded for the next folder, and the
+												// read after the folder loop moves on.
 												if (iExportStatus_SelectFiles == 500)
 												{
-													ConstantsDll.mailMessageObj = ConstantsDll.MBoxSRObj.ReadNextMessage();
-
 													if (System.IO.File.Exists(MDFileName))
 														System.IO.File.Delete(MDFileName);
 
@@ -842,8 +843,6 @@ namespace MacMBoxExport
 
 												if (iExportStatus_SelectFiles == 102)
 												{
-													ConstantsDll.mailMessageObj = ConstantsDll.MBoxSRObj.ReadNextMessage();
-
 													continue;
 												}
 												else
