@@ -1021,6 +1021,11 @@ namespace MacMBoxExport
 					// The run ended on an error: the window leaves its busy state all the same.
 					BeginInvokeOnMainThread(() =>
 					{
+						HideFirstProgressBar();
+					});
+
+					BeginInvokeOnMainThread(() =>
+					{
 						OnExportCompleteInCaseOfError();
 					});
 
