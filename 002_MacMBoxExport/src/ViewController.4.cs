@@ -198,8 +198,18 @@ namespace MacMBoxExport
 							ConstantsDll.mailMessageObj = null;
 							ConstantsDll.mboxLoadOptions = new MboxLoadOptions();
 
-							if (!Constants.class1Obj.seven(FilePathItem))
+							try
 							{
+								if (!Constants.class1Obj.seven(FilePathItem))
+								{
+									SkipInputFile();
+									continue;
+								}
+							}
+							catch (Exception ex)
+							{
+								string ms = string.Format(ConstantsDll.One, ex);
+								LogDll.WriteErrorLog(" " + ms + " in VC.Th340");
 								SkipInputFile();
 								continue;
 							}
