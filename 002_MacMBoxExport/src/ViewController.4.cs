@@ -53,18 +53,22 @@ namespace MacMBoxExport
 					string strTempPath = Path.GetTempPath();
 					
 					// When FourZero returns 3, the export ends before any file is touched. The
-					// same completion steps as a normal finish still run, so the UI leaves its
-					// busy state and an end time is recorded.
+					// alert runs on the main thread, as AppKit asks, and the same completion
+					// steps as a normal finish still run, so the UI leaves its busy state and an
+					// end time is recorded.
 					if (Constants.class1Obj.FourZero(ref strTempPath) == 3)
 					{
-						var alert = new NSAlert
+						InvokeOnMainThread(() =>
 						{
-							AlertStyle = NSAlertStyle.Critical,
-							Icon = NSImage.ImageNamed(NSImageName.Computer),
-							MessageText = ConstantsDll.EightOne
-						};
+							var alert = new NSAlert
+							{
+								AlertStyle = NSAlertStyle.Critical,
+								Icon = NSImage.ImageNamed(NSImageName.Computer),
+								MessageText = ConstantsDll.EightOne
+							};
 
-						alert.RunModal();
+							alert.RunModal();
+						});
 
 						BeginInvokeOnMainThread(() =>
 						{
