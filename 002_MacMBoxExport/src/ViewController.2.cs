@@ -869,8 +869,8 @@ namespace MacMBoxExport
                         break;
                 }
 
-                // An invalid day for the month, such as Feb 30, throws here. The catch then leaves
-                // SD unchanged and skips the end date entirely.
+                // An invalid day for the month, such as Feb 30, throws here. The catch then logs
+                // it and hands it on to the caller, leaving SD unchanged.
                 intday = int.Parse(SDate.SelectedItem.Title);
 
                 // SD is assigned before the end date is parsed, so a bad end date still updates
@@ -927,6 +927,7 @@ namespace MacMBoxExport
             {
                 string strlog = string.Format("{0} exception caught", ex);
                 Log.WriteErrorLog(" " + strlog + " in GT3D01");
+                throw;
             }
 
         }
@@ -946,7 +947,8 @@ namespace MacMBoxExport
                     ConstantsDll.Tab3Column11 = true;
 
                     // The date range is written straight into the shared fields. If the dates
-                    // cannot be parsed, the previous values remain.
+                    // cannot be read, the error goes up to the Next button, which shows it and
+                    // stays on this page.
                     GetTab3Date(ref ConstantsDll.nsDate1, ref ConstantsDll.nsDate2);
                 }
                 else

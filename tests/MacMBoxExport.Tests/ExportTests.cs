@@ -158,6 +158,20 @@ namespace MacMBoxExport.Tests
         }
 
         [Fact]
+        public void ADateRangeThatCantBeReadIsShownAndNothingIsExported()
+        {
+            var runner = new ProgramRunner();
+            string mailbox = WriteMailbox(Path.Combine(runner.Home, "mail"), 1, false);
+            // The date pop-ups hold the hidden table's placeholders, so no date can be read.
+            string output = runner.Run("open " + mailbox, "click Tab1AddFiles", "click NextButton", "wait Tab2WaitMessage2 complete",
+                "click NextButton", "click NextButton", "click Tab31MainSettingS", "click Tab31Date", "click NextButton", "show TabView");
+
+            Assert.Contains("ALERT Warning: System.", output);
+            Assert.Contains("SHOW TabView: Tab31\n", output);
+            Assert.Empty(Pdfs(runner));
+        }
+
+        [Fact]
         public void StopEndsTheRunAndTheMailboxShowsIt()
         {
             var runner = new ProgramRunner();
