@@ -334,12 +334,12 @@ namespace MacMBoxExport
 										//Update Status Update
 										RefreshTab2();
 									});
-									FileStream fs = new FileStream(fileObj, FileMode.Open, FileAccess.Read);
+									using FileStream fs = new FileStream(fileObj, FileMode.Open, FileAccess.Read);
 									ConstantsDll.mboxLoadOptions = new MboxLoadOptions();
 									// The stream is opened read-only and handed to the mboxrd
 									// reader. The reader pulls messages in order until
 									// ReadNextMessage returns null.
-									Aspose.Email.Storage.Mbox.MboxrdStorageReader reader = new MboxrdStorageReader(fs, ConstantsDll.mboxLoadOptions);
+									using Aspose.Email.Storage.Mbox.MboxrdStorageReader reader = new MboxrdStorageReader(fs, ConstantsDll.mboxLoadOptions);
 
 									Aspose.Email.MailMessage eachMsg = reader.ReadNextMessage();
 									int msgIndex = 0;
