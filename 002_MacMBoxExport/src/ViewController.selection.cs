@@ -633,10 +633,10 @@ namespace MacMBoxExport
 									//Update Status Update
 									RefreshTab2();
 								});
-								FileStream fs = new FileStream(item, FileMode.Open, FileAccess.Read);
+								using FileStream fs = new FileStream(item, FileMode.Open, FileAccess.Read);
 								ConstantsDll.mboxLoadOptions = new MboxLoadOptions();
 
-								Aspose.Email.Storage.Mbox.MboxrdStorageReader reader = new MboxrdStorageReader(fs, ConstantsDll.mboxLoadOptions);
+								using Aspose.Email.Storage.Mbox.MboxrdStorageReader reader = new MboxrdStorageReader(fs, ConstantsDll.mboxLoadOptions);
 								Aspose.Email.MailMessage eachMsg = reader.ReadNextMessage();
 								int msgIndex = 0;
 								// FolderFlag records whether any message carried the folder

@@ -1,5 +1,8 @@
 using System.IO;
+using System.Linq;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using MacMBoxExport;
 using Xunit;
 
@@ -57,6 +60,34 @@ namespace MacMBoxExport.Tests
             Assert.Contains("SHOW Tab1Table: 1 rows\nROW Tab1Table 0: " + folder + "\n", output);
             Assert.Contains("ROW Tab2Table 1 L1: [x] " + folder + "\nROW Tab2Table 2 L2: [x] " + ConstantsDll.EightFive + "\n", output);
             Assert.DoesNotContain("No Data", output);
+        }
+
+        [Fact]
+        public void TheScanLeavesNoMailboxOpen()
+        {
+            string a = Mailbox("a." + ConstantsDll.EightFive), folder = Folder("in"), b = Mailbox("in/" + ConstantsDll.EightFive);
+            var run = Task.Run(() => runner.Run("open " + a, "click Tab1AddFiles", "open " + folder, "click Tab1AddFolder",
+                "click NextButton", "wait Tab2WaitMessage2 complete", "wait Tab2WaitMessage2 never 4"));
+
+            // The files the program holds open, last read while it waits after the scan.
+            string[] open = null;
+            while (!run.IsCompleted)
+            {
+                foreach (string proc in Directory.GetDirectories("/proc").Where(d => char.IsDigit(Path.GetFileName(d)[0])))
+                    try
+                    {
+                        if (File.ReadAllText(proc + "/environ").Contains("HOME=" + runner.Home + "\0"))
+                            open = Directory.GetFiles(proc + "/fd").Select(fd => new FileInfo(fd).LinkTarget).ToArray();
+                    }
+                    catch (IOException) { }
+                    catch (System.UnauthorizedAccessException) { }
+                Thread.Sleep(200);
+            }
+
+            Assert.Contains("WAIT Tab2WaitMessage2: OK File(s) scanning is complete", run.Result);
+            Assert.NotNull(open);
+            Assert.DoesNotContain(a, open);
+            Assert.DoesNotContain(b, open);
         }
 
         [Fact]
