@@ -394,7 +394,7 @@ namespace MacMBoxExport
 					Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
 				}
 				Process.Start (new ProcessStartInfo (ConstantsDll.strDestFilePath) { UseShellExecute = true });
-				Process.Start ("open",strDestFilePathTab3);
+				Process.Start ("open", new[] { strDestFilePathTab3 });
 			}
 			catch (Exception ex)
 			{
