@@ -442,10 +442,10 @@ namespace MacMBoxExport
                     Tab4FileCount.DoubleValue = 0d;
                     FileProgress = 0d;
                     ConstantsDll.IntermediateProgress = 0d;
-                    // Integer division: with 3 inputs each step is 33, so three steps reach 99,
-                    // not 100; with more than 100 inputs the step is 0. A zero count is ruled out
-                    // only by the Tab2 check that ran before this tab was reached.
-                    ConstantsDll.ProgressValue = (100 / ConstantsDll.inputListFin.Count);
+                    // Each input's share of 100, with its fraction, so the steps reach 100 for
+                    // any count. A zero count is ruled out only by the Tab2 check that ran before
+                    // this tab was reached.
+                    ConstantsDll.ProgressValue = (100d / ConstantsDll.inputListFin.Count);
 
                     // The checkbox states are copied into ConstantsDll because the export thread
                     // reads them there instead of touching AppKit controls off the main thread.
