@@ -45,9 +45,11 @@ namespace MacMBoxExport
 			}
 
 			// The window's existing delegate is kept so DetachWindowDelegate can put it back when
-			// this controller is disposed.
+			// this controller is disposed. On a later appearance it is already this controller's
+			// own, so it is not kept again.
 			_attachedWindow = View.Window;
-			_previousDelegate = _attachedWindow.Delegate;
+			if (_attachedWindow.Delegate != _windowDelegate)
+				_previousDelegate = _attachedWindow.Delegate;
 			_windowDelegate = new MyWindowDelegate(() =>
 			{
 				var alert = new NSAlert
