@@ -87,8 +87,9 @@ namespace MacMBoxExport
 				Support.Title=ConstantsDll.ABOUTUS_SUPPORT;
 				Sales.Title=ConstantsDll.ABOUTUS_SALES;
 			
-			} catch {
-				
+			} catch (Exception ex) {
+				string strError=string.Format("{0} exception caught",ex);
+				Log.WriteErrorLog(" "+strError+" in AUD.004 func");
 			}
 
 		}
